@@ -1,0 +1,6 @@
+/// <summary>
+/// Static class with no members.
+/// </summary>
+internal static class ControlHelper
+{
+}

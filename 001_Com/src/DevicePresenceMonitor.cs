@@ -1,0 +1,134 @@
+using System;
+using System.Management;
+using System.Threading;
+
+/// <summary>
+/// On each WMI event, rescans for the device port. The callback fires only when connected flips.
+/// </summary>
+internal sealed class DevicePresenceMonitor : IDisposable
+{
+    private object syncRoot = new object();
+    private int lastIndex = -1;
+    private bool connected;
+    private bool disposed;
+    public Action<bool> PresenceCallback;
+
+    private ManagementEventWatcher watcher;
+
+    public DevicePresenceMonitor()
+    {
+        var q = new WqlEventQuery(StringResolver.DecodeString(-951331016));
+        this.watcher = new ManagementEventWatcher(q);
+        this.watcher.EventArrived += new EventArrivedEventHandler(OnEventArrived);
+    }
+
+    public int GetLastDeviceIndex() => lastIndex;
+
+    ~DevicePresenceMonitor() => this.Dispose();
+
+    public void Dispose()
+    {
+        if (disposed)
+            return;
+        disposed = true;
+        try
+        {
+            if (watcher != null)
+            {
+                watcher.Stop();
+                watcher.Dispose();
+                watcher = null;
+            }
+        }
+        catch (Exception e)
+        {
+            var dummy = e.Message;
+        }
+    }
+
+    /// <summary>
+    /// Also queues one immediate scan so a device that is already attached is found without waiting
+    /// for an event.
+    /// </summary>
+    public void Start()
+    {
+        if (!disposed)
+        {
+            this.watcher.Start();
+            ThreadPool.QueueUserWorkItem(new WaitCallback(Poll));
+        }
+    }
+
+    /// <summary>
+    /// disposed is checked before the lock to skip waiting, and again inside to catch disposal
+    /// during the wait. Scan errors leave the state unchanged.
+    /// </summary>
+    private void OnEventArrived(object sender, EventArrivedEventArgs e)
+    {
+        if (disposed)
+            return;
+        lock (syncRoot)
+        {
+            if (this.disposed)
+                return;
+            try
+            {
+                var port = FindDevicePort();
+                // Moving between two ports updates lastIndex without a callback.
+                if (lastIndex != port)
+                {
+                    this.lastIndex = port;
+                    var con = port >= 0;
+                    if (this.connected != con)
+                    {
+                        this.connected = con;
+                        if (PresenceCallback != null)
+                            PresenceCallback(con);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                var dummy = ex.Message;
+            }
+        }
+    }
+
+    /// <summary>
+    /// The first matching entry wins. Entries with a missing property or an unparsable name are
+    /// skipped. Returns -1 when none match.
+    /// </summary>
+    private static int FindDevicePort()
+    {
+        ManagementObjectSearcher searcher = new ManagementObjectSearcher(StringResolver.DecodeString(-951332661), StringResolver.DecodeString(-951332646));
+        try
+        {
+            foreach (ManagementObject queryObj in searcher.Get())
+            {
+                try
+                {
+                    string sDesc = queryObj[StringResolver.DecodeString(-951332735)] as string;
+                    if (!sDesc.Contains(StringResolver.DecodeString(-951332717)))
+                        continue;
+                    sDesc = queryObj[StringResolver.DecodeString(-951332762)] as string;
+                    return int.Parse(sDesc.Replace(StringResolver.DecodeString(-951331666), string.Empty));
+                }
+                catch (Exception ex)
+                {
+                    var dummy = ex.Message;
+                }
+            }
+        }
+        finally
+        {
+            ((IDisposable)searcher).Dispose();
+        }
+
+        return -1;
+    }
+
+    private void Poll(object state)
+    {
+        OnEventArrived(null, null);
+    }
+}

@@ -1,0 +1,131 @@
+using System.Windows.Forms;
+using System.Drawing;
+
+/// <summary>
+/// Menu renderer colours; each override forwards to ColorPalette, so palette changes restyle every
+/// menu using this table, while properties not overridden keep the ProfessionalColorTable defaults.
+/// </summary>
+internal sealed class MenuColorTable : ProfessionalColorTable
+{
+    public MenuColorTable()
+    {
+    }
+
+    /// <summary>
+    /// Read on every get rather than cached, so the renderer picks up the palette value current at
+    /// paint time.
+    /// </summary>
+    public override Color MenuStripGradientBegin
+    {
+        get
+        {
+            return ColorPalette.MenuStripGradientBegin;
+        }
+    }
+
+    public override Color MenuStripGradientEnd
+    {
+        get
+        {
+            return ColorPalette.MenuStripGradientEnd;
+        }
+    }
+
+    public override Color MenuItemPressedGradientBegin
+    {
+        get
+        {
+            return ColorPalette.MenuItemPressedGradientBegin;
+        }
+    }
+
+    public override Color MenuItemPressedGradientMiddle
+    {
+        get
+        {
+            return ColorPalette.MenuItemPressedGradientMiddle;
+        }
+    }
+
+    public override Color MenuItemPressedGradientEnd
+    {
+        get
+        {
+            return ColorPalette.MenuItemPressedGradientEnd;
+        }
+    }
+
+    public override Color MenuItemSelectedGradientBegin
+    {
+        get
+        {
+            return ColorPalette.MenuItemSelectedGradientBegin;
+        }
+    }
+
+    public override Color MenuItemSelectedGradientEnd
+    {
+        get
+        {
+            return ColorPalette.MenuItemSelectedGradientEnd;
+        }
+    }
+
+    /// <summary>
+    /// Solid highlight colour, separate from the selected gradient pair above.
+    /// </summary>
+    public override Color MenuItemSelected
+    {
+        get
+        {
+            return ColorPalette.MenuItemSelected;
+        }
+    }
+
+    /// <summary>
+    /// Outer border of dropdowns, distinct from the per-item border below.
+    /// </summary>
+    public override Color MenuBorder
+    {
+        get
+        {
+            return ColorPalette.MenuBorder;
+        }
+    }
+
+    public override Color MenuItemBorder
+    {
+        get
+        {
+            return ColorPalette.MenuItemBorder;
+        }
+    }
+
+    /// <summary>
+    /// The image margin is the icon column down the left of dropdown menus.
+    /// </summary>
+    public override Color ImageMarginGradientBegin
+    {
+        get
+        {
+            return ColorPalette.ImageMarginGradientBegin;
+        }
+    }
+
+    public override Color ImageMarginGradientMiddle
+    {
+        get
+        {
+            return ColorPalette.ImageMarginGradientMiddle;
+        }
+    }
+
+    public override Color ImageMarginGradientEnd
+    {
+        get
+        {
+            return ColorPalette.ImageMarginGradientEnd;
+        }
+    }
+
+}

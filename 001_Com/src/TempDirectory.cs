@@ -1,0 +1,53 @@
+using System;
+using System.IO;
+using System.Collections.Generic;
+
+/// <summary>
+/// 임시파일 관리
+/// </summary>
+internal sealed partial class TempDirectory : IDisposable {
+    /// <summary>
+    /// Static, so the index is shared by every TempDirectory instance.
+    /// </summary>
+    private static uint fileIndex; // 생성될 폴더 인덱스 
+    private readonly string folderName;
+    private List<string> fileList = new List<string>();
+
+    /// <summary>
+    /// 폴더명이 입력되지 않은 경우 임시 폴더 생성
+    /// </summary>
+    public TempDirectory() {
+        // A random name gives each instance its own folder under the system temp path.
+        this.folderName = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+        CreateDirectory(folderName);
+    }
+
+    /// <summary>
+    /// 생성자.
+    /// </summary>
+    /// <param name="folderName">내부에서 해당 폴더명을 기준으로 Full-Path 생성</param>
+    public TempDirectory(string folderName) {
+        // The name is combined with the temp path; an absolute name replaces it entirely.
+        this.folderName = Path.Combine(Path.GetTempPath(), folderName);
+        CreateDirectory(this.folderName);
+    }
+
+    #region Destructor
+    /// <summary>
+    /// 소멸자
+    /// </summary>
+    ~TempDirectory() {
+        Dispose();
+    }
+    #endregion
+
+    #region Disposing
+    /// <summary>
+    /// Tracked files are removed first, then the folder itself.
+    /// </summary>
+    public void Dispose() {
+        this.DeleteAll();
+        DeleteFolder(folderName);
+    }
+    #endregion
+}
