@@ -65,10 +65,10 @@ internal sealed class MainForm : Form
 
         // 初始化 IMG 烧录器。
         _burner = new FileSession();
-        _burner.Subscribe(new SessionAction(this.OnStateChanged));
-        _burner.Subscribe(new SessionStatusHandler(this.OnStatusChanged));
-        _burner.Subscribe(new SessionProgressHandler(this.OnProgress));
-        _burner.DeviceConnectionChanged = new Action<bool>(this.OnDeviceConnectionChanged);
+        _burner.AddTransferListener(new SessionAction(this.OnStateChanged));
+        _burner.AddStatusListener(new SessionStatusHandler(this.OnStatusChanged));
+        _burner.AddProgressListener(new SessionProgressHandler(this.OnProgress));
+        _burner.PresenceChanged = new Action<bool>(this.OnDeviceConnectionChanged);
 
         Logger.Write(StringResolver.DecodeString(-951328836));
 
@@ -224,24 +224,24 @@ internal sealed class MainForm : Form
         this.mnMainMenu.Enabled = false;
         this.mnMainMenu.Font = new System.Drawing.Font(StringResolver.DecodeString(-951328918), 9.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
         this.mnMainMenu.ForeColor = System.Drawing.Color.White;
-        this.mnMainMenu.SetHLineColor(System.Drawing.Color.White);
-        this.mnMainMenu.SetSolidBrushColor(System.Drawing.Color.White);
-        this.mnMainMenu.SetVLineColor(System.Drawing.Color.White);
+        this.mnMainMenu.SeparatorColor(System.Drawing.Color.White);
+        this.mnMainMenu.ImageBackColor(System.Drawing.Color.White);
+        this.mnMainMenu.GripColor(System.Drawing.Color.White);
         System.Windows.Forms.ToolStripItemCollection collection = this.mnMainMenu.Items;
         System.Windows.Forms.ToolStripItem[] items1 = new ToolStripItem[] { this.tsmiFile, this.tsmiSettings };
         collection.AddRange(items1);
         this.mnMainMenu.Location = new System.Drawing.Point(0, 0);
-        this.mnMainMenu.SetBackgroundTopColor(System.Drawing.Color.DarkGray);
-        this.mnMainMenu.SetBackgroundBottomColor(System.Drawing.Color.DarkGray);
-        this.mnMainMenu.SetMainBackgroundColor(System.Drawing.Color.DimGray);
-        this.mnMainMenu.SetMainRectangleColor(System.Drawing.Color.White);
-        this.mnMainMenu.SetMainButtonColor(System.Drawing.Color.DimGray);
-        this.mnMainMenu.SetMainButtonHoverColor(System.Drawing.Color.CornflowerBlue);
-        this.mnMainMenu.SetMainButtonBorderColor(System.Drawing.Color.DimGray);
-        this.mnMainMenu.SetMainButtonTextColor(System.Drawing.Color.White);
-        this.mnMainMenu.SetItemBackgroundColor(System.Drawing.Color.White);
-        this.mnMainMenu.SetProgressBarColor(System.Drawing.Color.DimGray);
-        this.mnMainMenu.SetSwitchButtonHoverColor(System.Drawing.Color.DimGray);
+        this.mnMainMenu.CheckedBackColor(System.Drawing.Color.DarkGray);
+        this.mnMainMenu.CheckedBorderColor(System.Drawing.Color.DarkGray);
+        this.mnMainMenu.MenuBackColor(System.Drawing.Color.DimGray);
+        this.mnMainMenu.MenuBorderColor(System.Drawing.Color.White);
+        this.mnMainMenu.PressedBackColor(System.Drawing.Color.DimGray);
+        this.mnMainMenu.SelectedBackColor(System.Drawing.Color.CornflowerBlue);
+        this.mnMainMenu.SelectedBorderColor(System.Drawing.Color.DimGray);
+        this.mnMainMenu.TextColor(System.Drawing.Color.White);
+        this.mnMainMenu.DropDownBackColor(System.Drawing.Color.White);
+        this.mnMainMenu.PressedBorderColor(System.Drawing.Color.DimGray);
+        this.mnMainMenu.DropDownBorderColor(System.Drawing.Color.DimGray);
         this.mnMainMenu.Name = StringResolver.DecodeString(-951330601);
         this.mnMainMenu.Size = new System.Drawing.Size(420, 24);
         this.mnMainMenu.TabIndex = 43;
@@ -412,12 +412,12 @@ internal sealed class MainForm : Form
 
         // A saved last file is reopened only if it still exists. A failure is logged and startup
         // continues without a file.
-        string lastFile = AppSettings.Instance().GetValue(StringResolver.DecodeString(-951329168));
+        string lastFile = AppSettings.GetInstance().GetValue(StringResolver.DecodeString(-951329168));
         if (File.Exists(lastFile))
         {
             try
             {
-                _burner.Open(lastFile);
+                _burner.StartTransfer(lastFile);
                 LogMessage(StringResolver.DecodeString(-951330078));
                 UpdateImageInfo(_burner.GetFilePath());
             }
@@ -427,7 +427,7 @@ internal sealed class MainForm : Form
             }
         }
         Logger.Write(StringResolver.DecodeString(-951330142));
-        _burner.StartMonitoring();
+        _burner.StartPresenceWatch();
         Logger.Write(StringResolver.DecodeString(-951330168));
         // Reveals the log area and enables every control 400 ms later, so clicks cannot reach the
         // session before the saved file and monitoring are set up.
@@ -511,7 +511,7 @@ internal sealed class MainForm : Form
         }
 
         string strStatus;
-        switch (_burner.GetStatus())
+        switch (_burner.GetState())
         {
             case SessionStatus.Error:
                 strStatus = StringResolver.DecodeString(-951330256);
@@ -534,13 +534,13 @@ internal sealed class MainForm : Form
         LogMessage(strStatus);
         // In the Processing state the file details are refreshed instead of logging the state
         // message, because the session's file may have changed.
-        if (_burner.GetStatus() == SessionStatus.Processing)
+        if (_burner.GetState() == SessionStatus.Processing)
         {
             UpdateImageInfo(_burner.GetFilePath());
         }
-        else if (state.Message != null)
+        else if (state.Address != null)
         {
-            LogMessage(state.Message);
+            LogMessage(state.Address);
         }
         // Every state change ends the busy display, so a finished, failed or cancelled job all
         // restore the file button.
@@ -612,10 +612,10 @@ internal sealed class MainForm : Form
         }
         using (var dlg = new OpenFileDialog())
         {
-            string strInitialDir = AppSettings.Instance().GetValue(StringResolver.DecodeString(-951329132));
+            string strInitialDir = AppSettings.GetInstance().GetValue(StringResolver.DecodeString(-951329132));
             if (!Directory.Exists(strInitialDir))
             {
-                strInitialDir = AppSettings.Instance().GetDefaultValue(StringResolver.DecodeString(-951329132));
+                strInitialDir = AppSettings.GetInstance().ResolvePath(StringResolver.DecodeString(-951329132));
             }
 
             dlg.InitialDirectory = strInitialDir;
@@ -629,13 +629,13 @@ internal sealed class MainForm : Form
                 string strFileName = dlg.FileName;
 
                 // The folder is remembered before Open, so it is kept even if opening fails.
-                AppSettings.Instance().SetValue(StringResolver.DecodeString(-951329132), Path.GetDirectoryName(strFileName));
-                _burner.Open(strFileName);
+                AppSettings.GetInstance().SetValue(StringResolver.DecodeString(-951329132), Path.GetDirectoryName(strFileName));
+                _burner.StartTransfer(strFileName);
                 UpdateImageInfo(_burner.GetFilePath());
                 // The last file is recorded only after Open and UpdateImageInfo succeed.
                 // InitializeView reopens it at startup if it still exists.
-                AppSettings.Instance().SetValue(StringResolver.DecodeString(-951329168), strFileName);
-                AppSettings.Instance().Save();
+                AppSettings.GetInstance().SetValue(StringResolver.DecodeString(-951329168), strFileName);
+                AppSettings.GetInstance().Save();
             }
             catch (Exception ex)
             {
@@ -649,10 +649,10 @@ internal sealed class MainForm : Form
         SaveFileDialog saveFileDialog = new SaveFileDialog();
         try
         {
-            string imgDir = AppSettings.Instance().GetValue(StringResolver.DecodeString(-951329182));
+            string imgDir = AppSettings.GetInstance().GetValue(StringResolver.DecodeString(-951329182));
             if (!Directory.Exists(imgDir))
             {
-                imgDir = AppSettings.Instance().GetDefaultValue(StringResolver.DecodeString(-951329182));
+                imgDir = AppSettings.GetInstance().ResolvePath(StringResolver.DecodeString(-951329182));
             }
             saveFileDialog.CheckPathExists = true;
             // Offers the current file's name as the default name for the copy.
@@ -670,11 +670,11 @@ internal sealed class MainForm : Form
 
                 // As in OpenFile, the folder is saved first, and the saved copy becomes the file
                 // reopened on the next start.
-                AppSettings.Instance().SetValue(StringResolver.DecodeString(-951329182), Path.GetDirectoryName(strFileName));
-                _burner.SaveAs(strFileName);
+                AppSettings.GetInstance().SetValue(StringResolver.DecodeString(-951329182), Path.GetDirectoryName(strFileName));
+                _burner.StageFile(strFileName);
                 UpdateImageInfo(_burner.GetFilePath());
-                AppSettings.Instance().SetValue(StringResolver.DecodeString(-951329168), strFileName);
-                AppSettings.Instance().Save();
+                AppSettings.GetInstance().SetValue(StringResolver.DecodeString(-951329168), strFileName);
+                AppSettings.GetInstance().Save();
             }
             catch (Exception ex)
             {
@@ -712,7 +712,7 @@ internal sealed class MainForm : Form
 
         // With unsaved changes, the file button turns into a save action placed just after the
         // fitted label text.
-        if (_burner.HasChanges())
+        if (_burner.IsFileReceived())
         {
             float fltWatchLeft = lbl当前固件.Left + fltMessageWidth + 5f;
             btnFileAction.Left = (int)fltWatchLeft;
@@ -775,12 +775,12 @@ internal sealed class MainForm : Form
 
     private void ProgressCanceled(object sender, EventArgs e)
     {
-        _burner.Cancel();
+        _burner.QueueWorker();
     }
 
     private void ProgressStarted(object sender, EventArgs e)
     {
-        if (_burner.IsBusy()) { return; }
+        if (_burner.IsRunning()) { return; }
         if (Check() == false) { return; }
 
         // The busy display is shown before the job starts and is undone here only if starting
@@ -790,7 +790,7 @@ internal sealed class MainForm : Form
         {
             LogMessage(null);
             LogMessage(StringResolver.DecodeString(-951330044));
-            _burner.Burn();
+            _burner.RequestSend();
         }
         catch (Exception ex)
         {
@@ -801,7 +801,7 @@ internal sealed class MainForm : Form
 
     private void DownloadStarted(object sender, EventArgs e)
     {
-        if (_burner.IsBusy()) { return; }
+        if (_burner.IsRunning()) { return; }
         // A download with no file loaded first offers the open dialog, and it stops if no file was
         // chosen.
         if (string.IsNullOrEmpty(_fileName))
@@ -817,7 +817,7 @@ internal sealed class MainForm : Form
         {
             LogMessage(null);
             LogMessage(StringResolver.DecodeString(-951330023) + _fileName + StringResolver.DecodeString(-951331607));
-            _burner.Download();
+            _burner.RequestReceive();
         }
         catch (Exception ex)
         {

@@ -19,7 +19,7 @@ internal sealed class MenuColorTable : ProfessionalColorTable
     {
         get
         {
-            return ColorPalette.MenuStripGradientBegin;
+            return ColorPalette.Swatch01;
         }
     }
 
@@ -27,7 +27,7 @@ internal sealed class MenuColorTable : ProfessionalColorTable
     {
         get
         {
-            return ColorPalette.MenuStripGradientEnd;
+            return ColorPalette.Swatch01;
         }
     }
 
@@ -35,7 +35,7 @@ internal sealed class MenuColorTable : ProfessionalColorTable
     {
         get
         {
-            return ColorPalette.MenuItemPressedGradientBegin;
+            return ColorPalette.Swatch05;
         }
     }
 
@@ -43,7 +43,7 @@ internal sealed class MenuColorTable : ProfessionalColorTable
     {
         get
         {
-            return ColorPalette.MenuItemPressedGradientMiddle;
+            return ColorPalette.Swatch05;
         }
     }
 
@@ -51,7 +51,7 @@ internal sealed class MenuColorTable : ProfessionalColorTable
     {
         get
         {
-            return ColorPalette.MenuItemPressedGradientEnd;
+            return ColorPalette.Swatch05;
         }
     }
 
@@ -59,7 +59,7 @@ internal sealed class MenuColorTable : ProfessionalColorTable
     {
         get
         {
-            return ColorPalette.MenuItemSelectedGradientBegin;
+            return ColorPalette.Swatch03;
         }
     }
 
@@ -67,7 +67,7 @@ internal sealed class MenuColorTable : ProfessionalColorTable
     {
         get
         {
-            return ColorPalette.MenuItemSelectedGradientEnd;
+            return ColorPalette.Swatch03;
         }
     }
 
@@ -78,7 +78,7 @@ internal sealed class MenuColorTable : ProfessionalColorTable
     {
         get
         {
-            return ColorPalette.MenuItemSelected;
+            return ColorPalette.Swatch03;
         }
     }
 
@@ -89,7 +89,7 @@ internal sealed class MenuColorTable : ProfessionalColorTable
     {
         get
         {
-            return ColorPalette.MenuBorder;
+            return ColorPalette.Swatch12;
         }
     }
 
@@ -97,7 +97,7 @@ internal sealed class MenuColorTable : ProfessionalColorTable
     {
         get
         {
-            return ColorPalette.MenuItemBorder;
+            return ColorPalette.Swatch04;
         }
     }
 
@@ -108,7 +108,7 @@ internal sealed class MenuColorTable : ProfessionalColorTable
     {
         get
         {
-            return ColorPalette.ImageMarginGradientBegin;
+            return ColorPalette.Swatch10;
         }
     }
 
@@ -116,7 +116,7 @@ internal sealed class MenuColorTable : ProfessionalColorTable
     {
         get
         {
-            return ColorPalette.ImageMarginGradientMiddle;
+            return ColorPalette.Swatch10;
         }
     }
 
@@ -124,7 +124,7 @@ internal sealed class MenuColorTable : ProfessionalColorTable
     {
         get
         {
-            return ColorPalette.ImageMarginGradientEnd;
+            return ColorPalette.Swatch10;
         }
     }
 

@@ -64,6 +64,20 @@ internal static class PathInfo {
     }
 
     /// <summary>
+    /// The hex MD5 digest of the file's bytes; null where the file can't be read.
+    /// </summary>
+    public static string ComputeHash(string path) {
+        try {
+            using (System.Security.Cryptography.MD5 md5 = System.Security.Cryptography.MD5.Create())
+            using (FileStream stream = File.OpenRead(path)) {
+                return BitConverter.ToString(md5.ComputeHash(stream)).Replace("-", string.Empty);
+            }
+        } catch {
+            return null;
+        }
+    }
+
+    /// <summary>
     /// Resolves the entry against the folder and checks that the result stays under it.
     /// </summary>
     private static bool IsInsideFolder(string folder, string entryName) {

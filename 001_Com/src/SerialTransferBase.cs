@@ -45,6 +45,10 @@ internal abstract partial class SerialTransferBase : SynchronizedBase, IDisposab
     abstract protected void OnTransferUpdated(SessionState p0);
 
     abstract protected void OnFileReceived(string s);
+
+    abstract protected void ReportStatus(string s);
+
+    abstract protected string ExportFile(string s);
     #endregion
 
     #region member accessors
@@ -69,14 +73,13 @@ internal abstract partial class SerialTransferBase : SynchronizedBase, IDisposab
 
     /// <summary>
     /// workerQueued is set first so that QueueWorker refuses new work once disposal has begun.
-    /// Shutdown runs under the shared lock, so it waits for a transfer holding that lock.
-    /// InvokeSynchronized returns exceptions instead of throwing them, and that result is ignored
-    /// here.
+    /// Shutdown runs outside the shared lock, which a running transfer holds: it cancels that
+    /// transfer and waits for it to end.
     /// </summary>
     public virtual void Dispose()
     {
         workerQueued = true;
-        InvokeSynchronized(new Action(Shutdown));
+        Shutdown();
     }
 
     /// <summary>
@@ -174,20 +177,25 @@ internal abstract partial class SerialTransferBase : SynchronizedBase, IDisposab
     }
 
     /// <summary>
-    /// Runs the transfer on the caller's thread under the shared lock. RunTransfer catches its own
+    /// Runs the transfer on workerThread under the shared lock. RunTransfer catches its own
     /// transfer errors, so only exceptions escaping its finally or the listeners arrive here. They
-    /// are turned into ERROR, with the message in h.Address.
+    /// are turned into Error, with the message in h.Address.
     /// </summary>
     protected void BeginTransfer(SessionState h)
     {
-        var ex = this.InvokeSynchronized(() => { this.RunTransfer(h); });
-        if (ex != null)
+        this.workerThread = new Thread(() =>
         {
-            this.state = SessionStatus.ERROR;
-            this.lastMessage = ex.Message;
-            h.Address = this.lastMessage;
-            this.OnTransferUpdated(h);
-        }
+            var ex = this.InvokeSynchronized(() => { this.RunTransfer(h); });
+            if (ex != null)
+            {
+                this.state = SessionStatus.Error;
+                this.lastMessage = ex.Message;
+                h.Address = this.lastMessage;
+                this.OnTransferUpdated(h);
+            }
+        });
+        this.workerThread.IsBackground = true;
+        this.workerThread.Start();
     }
 
     private void RunTransfer(SessionState h)
@@ -201,7 +209,7 @@ internal abstract partial class SerialTransferBase : SynchronizedBase, IDisposab
             // For IN, a fixed suffix is appended to the temp path. For OUT, the source is copied
             // into the temp directory and out_dir then holds that copy's full path, which is
             // handed to the driver as the transfer info.
-            out_dir = this.tempDirectory.bt();
+            out_dir = this.tempDirectory.CreateSubFolder();
             if (h.TransferDirection == CdrvLibNet.FileXferDir.IN)
                 out_dir += StringResolver.DecodeString(-951332246);
             else
@@ -224,7 +232,7 @@ internal abstract partial class SerialTransferBase : SynchronizedBase, IDisposab
             // time.
             needCancel = true;
             ReportStatus(StringResolver.DecodeString(-951332238));
-            Logger.bn(StringResolver.DecodeString(-951332278) + h.ToString());
+            Logger.Write(StringResolver.DecodeString(-951332278) + h.ToString());
 
             if (h.TransferDirection == CdrvLibNet.FileXferDir.IN)
                 this.ReceiveFile(CdrvLibNet.FileXferProt.X_1KCRC, out_dir, ref out_path);
@@ -255,19 +263,19 @@ internal abstract partial class SerialTransferBase : SynchronizedBase, IDisposab
             this.lastMessage = null;
             if (this.cancelRequested)
             {
-                this.state = SessionStatus.CANCELED;
+                this.state = SessionStatus.Ready;
                 // Releases the thread blocked in CancelAndWait.
                 this.cancelEvent.Set();
             }
             else if (ex != null)
             {
-                this.state = SessionStatus.ERROR;
+                this.state = SessionStatus.Error;
                 this.lastMessage = ex.Message;
             }
             else if (h.TransferDirection == CdrvLibNet.FileXferDir.IN)
-                this.state = SessionStatus.DOWNLOADED;
+                this.state = SessionStatus.Processing;
             else
-                this.state = SessionStatus.UPLOADED;
+                this.state = SessionStatus.Burning;
 
             // h.Address carries the error text. It is null after success or cancellation.
             h.Address = this.lastMessage;
@@ -275,7 +283,7 @@ internal abstract partial class SerialTransferBase : SynchronizedBase, IDisposab
             if (!this.disposed)
                 this.OnTransferUpdated(h);
 
-            Logger.bn(StringResolver.DecodeString(-951332338) + Enum.GetName(typeof(CdrvLibNet.CommStatus), this.status) + StringResolver.DecodeString(-951331869));
+            Logger.Write(StringResolver.DecodeString(-951332338) + Enum.GetName(typeof(CdrvLibNet.CommStatus), this.status) + StringResolver.DecodeString(-951331869));
         }
     }
 
@@ -543,10 +551,11 @@ internal abstract partial class SerialTransferBase : SynchronizedBase, IDisposab
 
     /// <summary>
     /// workerQueued is cleared only after CancelAndWait returns, which allows the next QueueWorker.
+    /// It runs outside the shared lock, which the running transfer holds until it ends.
     /// </summary>
     private void WorkerCallback(object state)
     {
-        this.RunSynchronized(new Action(this.CancelAndWait));
+        this.CancelAndWait();
         this.workerQueued = false;
     }
 }

@@ -32,6 +32,34 @@ internal sealed partial class TempDirectory : IDisposable {
         CreateDirectory(this.folderName);
     }
 
+    private static void CreateDirectory(string path) {
+        Directory.CreateDirectory(path);
+    }
+
+    private static void DeleteFolder(string path) {
+        try {
+            Directory.Delete(path, true);
+        } catch {
+        }
+    }
+
+    /// <summary>
+    /// 새 하위 폴더 생성
+    /// </summary>
+    public string CreateSubFolder() {
+        string path = Path.Combine(folderName, (++fileIndex).ToString());
+        CreateDirectory(path);
+        fileList.Add(path);
+        return path;
+    }
+
+    private void DeleteAll() {
+        foreach (string path in fileList) {
+            DeleteFolder(path);
+        }
+        fileList.Clear();
+    }
+
     #region Destructor
     /// <summary>
     /// 소멸자

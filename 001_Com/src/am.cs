@@ -119,25 +119,25 @@ internal sealed class FileSession : SerialTransferBase, IDisposable
     /// </summary>
     private void StartSession(SessionState h)
     {
-        if (!int.TryParse(AppSettings.GetInstance().ax(StringResolver.DecodeString(-951329241)), out h.PortNumber))
+        if (!int.TryParse(AppSettings.GetInstance().GetValue(StringResolver.DecodeString(-951329241)), out h.PortNumber))
             throw new Exception(StringResolver.DecodeString(-951331266));
         h.Parity = CdrvLibNet.Parity.NOPARITY;
         h.DataBits = CdrvLibNet.Length.BYTE_8;
         h.StopBits = CdrvLibNet.Stopbit.ONESTOPBIT;
 
-        var conn_type = AppSettings.GetInstance().ax(StringResolver.DecodeString(-951329209));
+        var conn_type = AppSettings.GetInstance().GetValue(StringResolver.DecodeString(-951329209));
         if (conn_type == StringResolver.DecodeString(-951331677))
         {
-            if (!int.TryParse(AppSettings.GetInstance().ax(StringResolver.DecodeString(-951329196)), out h.BaudRate))
+            if (!int.TryParse(AppSettings.GetInstance().GetValue(StringResolver.DecodeString(-951329196)), out h.BaudRate))
                 throw new Exception(StringResolver.DecodeString(-951330856));
-            conn_type = AppSettings.GetInstance().ax(StringResolver.DecodeString(-951329228)).Trim();
+            conn_type = AppSettings.GetInstance().GetValue(StringResolver.DecodeString(-951329228)).Trim();
             if (conn_type == StringResolver.DecodeString(-951331371))
                 h.Parity = CdrvLibNet.Parity.ODDPARITY;
             else if (conn_type == StringResolver.DecodeString(-951331362))
                 h.Parity = CdrvLibNet.Parity.EVENPARITY;
-            if (AppSettings.GetInstance().ax(StringResolver.DecodeString(-951329273)).Trim() == StringResolver.DecodeString(-951331431))
+            if (AppSettings.GetInstance().GetValue(StringResolver.DecodeString(-951329273)).Trim() == StringResolver.DecodeString(-951331431))
                 h.DataBits = CdrvLibNet.Length.BYTE_7;
-            if (AppSettings.GetInstance().ax(StringResolver.DecodeString(-951329256)).Trim() == StringResolver.DecodeString(-951331504))
+            if (AppSettings.GetInstance().GetValue(StringResolver.DecodeString(-951329256)).Trim() == StringResolver.DecodeString(-951331504))
                 h.StopBits = CdrvLibNet.Stopbit.TWOSTOPBITS;
         }
         else

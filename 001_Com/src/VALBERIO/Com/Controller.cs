@@ -13,7 +13,7 @@ namespace VALBERIO.Com
         /// </summary>
         public static void Run(string product)
         {
-            Logger.bn(StringResolver.DecodeString(-951329563));
+            Logger.Write(StringResolver.DecodeString(-951329563));
 
             bool createdNew = false;
             Mutex mutex = null;
@@ -27,12 +27,12 @@ namespace VALBERIO.Com
                     mutex = new Mutex(true, product + StringResolver.DecodeString(-951329591), out createdNew);
                     if (createdNew)
                     {
-                        Logger.bn(StringResolver.DecodeString(-951329580));
+                        Logger.Write(StringResolver.DecodeString(-951329580));
                         Application.Run(new MainForm());
                     }
                     else
                     {
-                        Logger.bn(StringResolver.DecodeString(-951329621));
+                        Logger.Write(StringResolver.DecodeString(-951329621));
                     }
                 }
             }
@@ -47,7 +47,7 @@ namespace VALBERIO.Com
                 if (createdNew)
                     mutex.ReleaseMutex();
 
-                Logger.bn(StringResolver.DecodeString(-951329687));
+                Logger.Write(StringResolver.DecodeString(-951329687));
             }
         }
     }
