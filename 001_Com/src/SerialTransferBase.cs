@@ -98,9 +98,10 @@ internal abstract partial class SerialTransferBase : SynchronizedBase, IDisposab
     #region file transfer procedure
 
     /// <summary>
-    /// Sets the flag that the send and receive loops poll, then blocks until RunTransfer's finally
-    /// signals cancelEvent. The Reset re-arms the event for the next cancel. Returns at once when
-    /// nothing is running.
+    /// Sets the flag that the send and receive loops poll, then blocks until the worker thread has
+    /// ended, also when the transfer ended by itself before it saw the flag and so never signals
+    /// cancelEvent. The Reset re-arms the event for the next cancel. Returns at once when nothing
+    /// is running.
     /// </summary>
     private void CancelAndWait()
     {
@@ -108,7 +109,7 @@ internal abstract partial class SerialTransferBase : SynchronizedBase, IDisposab
             return;
 
         this.cancelRequested = true;
-        this.cancelEvent.WaitOne();
+        this.workerThread.Join();
         this.cancelEvent.Reset();
         this.cancelRequested = false;
     }
