@@ -265,7 +265,7 @@ internal abstract partial class SerialTransferBase : SynchronizedBase, IDisposab
             if (this.cancelRequested)
             {
                 this.state = SessionStatus.Ready;
-                // Releases the thread blocked in CancelAndWait.
+                // Marks the cancel as seen; CancelAndWait waits for this thread to end.
                 this.cancelEvent.Set();
             }
             else if (ex != null)
