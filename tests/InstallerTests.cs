@@ -16,8 +16,8 @@ public class InstallerTests
     [InlineData(null, null, null, false)]
     [InlineData("Windows 10 Pro", "6.3", null, false)]
     [InlineData("Windows 7 Professional", "6.1", null, true)]
-    [InlineData("Windows 8.1", "6.3", 6, true)]
-    [InlineData("Windows 8.1", "6.3", null, false)]
+    [InlineData("Windows Server 2016 Standard", "6.3", 10, false)]
+    [InlineData("Windows 8.1", "6.3", null, true)]
     public void TheDriversAreRegisteredOnlyBeforeWindows10(string product, string version, int? majorNumber, bool registers)
     {
         Dictionary<string, object> saved = null;

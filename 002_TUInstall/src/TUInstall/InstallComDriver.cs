@@ -67,9 +67,9 @@ namespace TUInstall
                         if (v.Major == 6 && v.Minor < 3)
                             return false;
                         // CurrentMajorVersionNumber is only consulted from 6.3 upward. Its
-                        // presence alongside a reported major below 10 means an older system.
+                        // absence alongside a reported major below 10 means an older system.
                         value = key.GetValue("CurrentMajorVersionNumber");
-                        if (value != null && v.Major < 10)
+                        if (value == null && v.Major < 10)
                             return false;
                     }
                 }
