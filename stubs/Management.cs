@@ -3,6 +3,7 @@
 // the device folder (DeviceFolder), each line a property as name=value, and an event arrives
 // whenever that folder changes.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 
@@ -80,6 +81,29 @@ namespace System.Management
         {
             get { return properties.TryGetValue(propertyName, out string value) ? value : null; }
         }
+
+        /// <summary>
+        /// The properties were read in full, so no handle is left to release.
+        /// </summary>
+        public void Dispose()
+        {
+        }
+    }
+
+    public class ManagementObjectCollection : IEnumerable, IDisposable
+    {
+        private readonly ManagementObject[] objects;
+
+        internal ManagementObjectCollection(ManagementObject[] objects)
+        {
+            this.objects = objects;
+        }
+
+        public IEnumerator GetEnumerator() => objects.GetEnumerator();
+
+        public void Dispose()
+        {
+        }
     }
 
     public class ManagementObjectSearcher : IDisposable
@@ -88,14 +112,14 @@ namespace System.Management
         {
         }
 
-        public ManagementObject[] Get()
+        public ManagementObjectCollection Get()
         {
             string root = DeviceFolder.Root;
             if (string.IsNullOrEmpty(root) || !Directory.Exists(root))
-                return new ManagementObject[0];
+                return new ManagementObjectCollection(new ManagementObject[0]);
             string[] files = Directory.GetFiles(root, "*.txt");
             Array.Sort(files, StringComparer.Ordinal);
-            return Array.ConvertAll(files, file => new ManagementObject(file));
+            return new ManagementObjectCollection(Array.ConvertAll(files, file => new ManagementObject(file)));
         }
 
         public void Dispose()

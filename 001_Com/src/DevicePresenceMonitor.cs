@@ -103,7 +103,8 @@ internal sealed class DevicePresenceMonitor : IDisposable
         ManagementObjectSearcher searcher = new ManagementObjectSearcher(StringResolver.DecodeString(-951332661), StringResolver.DecodeString(-951332646));
         try
         {
-            foreach (ManagementObject queryObj in searcher.Get())
+            using (ManagementObjectCollection results = searcher.Get())
+            foreach (ManagementObject queryObj in results)
             {
                 try
                 {
@@ -116,6 +117,10 @@ internal sealed class DevicePresenceMonitor : IDisposable
                 catch (Exception ex)
                 {
                     var dummy = ex.Message;
+                }
+                finally
+                {
+                    queryObj.Dispose();
                 }
             }
         }

@@ -50,9 +50,7 @@ internal static class PathInfo {
                         if (line.IndexOf(StringResolver.DecodeString(-951329059)) >= 0) {
                             return StringResolver.DecodeString(-951329101);
                         }
-                        // "> 0" rejects a match at the very start of the line, unlike the ">= 0"
-                        // test above.
-                        if (line.IndexOf(StringResolver.DecodeString(-951329152)) > 0) {
+                        if (line.IndexOf(StringResolver.DecodeString(-951329152)) >= 0) {
                             return StringResolver.DecodeString(-951329144);
                         }
                     }

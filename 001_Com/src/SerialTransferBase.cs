@@ -360,7 +360,7 @@ internal abstract partial class SerialTransferBase : SynchronizedBase, IDisposab
                         {
                             this.ReportStatus(StringResolver.DecodeString(-951332017));
                         }
-                        else if (fi_out.NumberOfBytes == fi_in.NumberOfBytes && fi_out.NumberOfBytes == 0)
+                        else if (fi_out.NumberOfBytes == fi_in.NumberOfBytes && fi_out.NumberOfBytes > 0)
                         {
                             this.ReportStatus(StringResolver.DecodeString(-951332049));
                             wf += 1;

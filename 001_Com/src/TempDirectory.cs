@@ -76,6 +76,7 @@ internal sealed partial class TempDirectory : IDisposable {
     public void Dispose() {
         this.DeleteAll();
         DeleteFolder(folderName);
+        GC.SuppressFinalize(this);
     }
     #endregion
 }
