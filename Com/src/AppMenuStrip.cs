@@ -27,120 +27,120 @@ internal sealed class AppMenuStrip : MenuStrip {
     /// entry.
     /// </summary>
     public Color TextColor() {
-        return ColorPalette.Swatch14;
+        return ColorPalette.TextColor;
     }
 
     /// <summary>
     /// Unlike the other setters, this one also sets ForeColor on the strip.
     /// </summary>
     public void TextColor(Color color) {
-        ColorPalette.Swatch14 = color;
+        ColorPalette.TextColor = color;
         base.ForeColor = color;
     }
 
     public Color MenuBackColor() {
-        return ColorPalette.Swatch01;
+        return ColorPalette.MenuBackColor;
     }
 
     public void MenuBackColor(Color color) {
         // This only changes ColorPalette; nothing here makes the strip repaint.
-        ColorPalette.Swatch01 = color;
+        ColorPalette.MenuBackColor = color;
     }
 
     public Color MenuBorderColor() {
-        return ColorPalette.Swatch02;
+        return ColorPalette.MenuBorderColor;
     }
 
     public void MenuBorderColor(Color color) {
-        ColorPalette.Swatch02 = color;
+        ColorPalette.MenuBorderColor = color;
     }
 
     public Color SelectedBackColor() {
-        return ColorPalette.Swatch03;
+        return ColorPalette.SelectedBackColor;
     }
 
     public void SelectedBackColor(Color color) {
-        ColorPalette.Swatch03 = color;
+        ColorPalette.SelectedBackColor = color;
     }
 
     public Color SelectedBorderColor() {
-        return ColorPalette.Swatch04;
+        return ColorPalette.SelectedBorderColor;
     }
 
     public void SelectedBorderColor(Color color) {
-        ColorPalette.Swatch04 = color;
+        ColorPalette.SelectedBorderColor = color;
     }
 
     public Color PressedBackColor() {
-        return ColorPalette.Swatch05;
+        return ColorPalette.PressedBackColor;
     }
 
     public void PressedBackColor(Color color) {
-        ColorPalette.Swatch05 = color;
+        ColorPalette.PressedBackColor = color;
     }
 
     public Color PressedBorderColor() {
-        return ColorPalette.Swatch06;
+        return ColorPalette.PressedBorderColor;
     }
 
     public void PressedBorderColor(Color color) {
-        ColorPalette.Swatch06 = color;
+        ColorPalette.PressedBorderColor = color;
     }
 
     public Color CheckedBackColor() {
-        return ColorPalette.Swatch07;
+        return ColorPalette.CheckedBackColor;
     }
 
     public void CheckedBackColor(Color color) {
-        ColorPalette.Swatch07 = color;
+        ColorPalette.CheckedBackColor = color;
     }
 
     public Color CheckedBorderColor() {
-        return ColorPalette.Swatch08;
+        return ColorPalette.CheckedBorderColor;
     }
 
     public void CheckedBorderColor(Color color) {
-        ColorPalette.Swatch08 = color;
+        ColorPalette.CheckedBorderColor = color;
     }
 
     public Color SeparatorColor() {
-        return ColorPalette.Swatch09;
+        return ColorPalette.SeparatorColor;
     }
 
     public void SeparatorColor(Color color) {
-        ColorPalette.Swatch09 = color;
+        ColorPalette.SeparatorColor = color;
     }
 
     public Color ImageBackColor() {
-        return ColorPalette.Swatch10;
+        return ColorPalette.ImageBackColor;
     }
 
     public void ImageBackColor(Color color) {
-        ColorPalette.Swatch10 = color;
+        ColorPalette.ImageBackColor = color;
     }
 
     public Color DropDownBackColor() {
-        return ColorPalette.Swatch11;
+        return ColorPalette.DropDownBackColor;
     }
 
     public void DropDownBackColor(Color color) {
-        ColorPalette.Swatch11 = color;
+        ColorPalette.DropDownBackColor = color;
     }
 
     public Color DropDownBorderColor() {
-        return ColorPalette.Swatch12;
+        return ColorPalette.DropDownBorderColor;
     }
 
     public void DropDownBorderColor(Color color) {
-        ColorPalette.Swatch12 = color;
+        ColorPalette.DropDownBorderColor = color;
     }
 
     public Color GripColor() {
-        return ColorPalette.Swatch13;
+        return ColorPalette.GripColor;
     }
 
     public void GripColor(Color color) {
-        ColorPalette.Swatch13 = color;
+        ColorPalette.GripColor = color;
     }
 
     #endregion

@@ -5,18 +5,18 @@ using System.Drawing;
 /// </summary>
 internal static class ColorPalette
 {
-    public static Color Swatch01;
-    public static Color Swatch02;
-    public static Color Swatch03;
-    public static Color Swatch04;
-    public static Color Swatch05;
-    public static Color Swatch06;
-    public static Color Swatch07;
-    public static Color Swatch08;
-    public static Color Swatch09;
-    public static Color Swatch10;
-    public static Color Swatch11;
-    public static Color Swatch12;
-    public static Color Swatch13;
-    public static Color Swatch14;
+    public static Color MenuBackColor;
+    public static Color MenuBorderColor;
+    public static Color SelectedBackColor;
+    public static Color SelectedBorderColor;
+    public static Color PressedBackColor;
+    public static Color PressedBorderColor;
+    public static Color CheckedBackColor;
+    public static Color CheckedBorderColor;
+    public static Color SeparatorColor;
+    public static Color ImageBackColor;
+    public static Color DropDownBackColor;
+    public static Color DropDownBorderColor;
+    public static Color GripColor;
+    public static Color TextColor;
 }

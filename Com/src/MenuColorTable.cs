@@ -19,7 +19,7 @@ internal sealed class MenuColorTable : ProfessionalColorTable
     {
         get
         {
-            return ColorPalette.Swatch01;
+            return ColorPalette.MenuBackColor;
         }
     }
 
@@ -27,7 +27,7 @@ internal sealed class MenuColorTable : ProfessionalColorTable
     {
         get
         {
-            return ColorPalette.Swatch01;
+            return ColorPalette.MenuBackColor;
         }
     }
 
@@ -35,7 +35,7 @@ internal sealed class MenuColorTable : ProfessionalColorTable
     {
         get
         {
-            return ColorPalette.Swatch05;
+            return ColorPalette.PressedBackColor;
         }
     }
 
@@ -43,7 +43,7 @@ internal sealed class MenuColorTable : ProfessionalColorTable
     {
         get
         {
-            return ColorPalette.Swatch05;
+            return ColorPalette.PressedBackColor;
         }
     }
 
@@ -51,7 +51,7 @@ internal sealed class MenuColorTable : ProfessionalColorTable
     {
         get
         {
-            return ColorPalette.Swatch05;
+            return ColorPalette.PressedBackColor;
         }
     }
 
@@ -59,7 +59,7 @@ internal sealed class MenuColorTable : ProfessionalColorTable
     {
         get
         {
-            return ColorPalette.Swatch03;
+            return ColorPalette.SelectedBackColor;
         }
     }
 
@@ -67,7 +67,7 @@ internal sealed class MenuColorTable : ProfessionalColorTable
     {
         get
         {
-            return ColorPalette.Swatch03;
+            return ColorPalette.SelectedBackColor;
         }
     }
 
@@ -78,7 +78,7 @@ internal sealed class MenuColorTable : ProfessionalColorTable
     {
         get
         {
-            return ColorPalette.Swatch03;
+            return ColorPalette.SelectedBackColor;
         }
     }
 
@@ -89,7 +89,7 @@ internal sealed class MenuColorTable : ProfessionalColorTable
     {
         get
         {
-            return ColorPalette.Swatch12;
+            return ColorPalette.DropDownBorderColor;
         }
     }
 
@@ -97,7 +97,7 @@ internal sealed class MenuColorTable : ProfessionalColorTable
     {
         get
         {
-            return ColorPalette.Swatch04;
+            return ColorPalette.SelectedBorderColor;
         }
     }
 
@@ -108,7 +108,7 @@ internal sealed class MenuColorTable : ProfessionalColorTable
     {
         get
         {
-            return ColorPalette.Swatch10;
+            return ColorPalette.ImageBackColor;
         }
     }
 
@@ -116,7 +116,7 @@ internal sealed class MenuColorTable : ProfessionalColorTable
     {
         get
         {
-            return ColorPalette.Swatch10;
+            return ColorPalette.ImageBackColor;
         }
     }
 
@@ -124,7 +124,7 @@ internal sealed class MenuColorTable : ProfessionalColorTable
     {
         get
         {
-            return ColorPalette.Swatch10;
+            return ColorPalette.ImageBackColor;
         }
     }
 
