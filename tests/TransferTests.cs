@@ -46,7 +46,7 @@ public class TransferTests
             for (int i = 0; i < 2; i++)
             {
                 SessionState state = Transfer(session, session.RequestSend);
-                Assert.Null(state.Address);
+                Assert.Null(state.Message);
                 Assert.Equal(SessionStatus.Burning, session.GetState());
                 Assert.Equal(File.ReadAllBytes(file), File.ReadAllBytes(Path.Combine(port, "fw.bin")));
             }
@@ -89,7 +89,7 @@ public class TransferTests
             });
 
             Assert.Equal(SessionStatus.Ready, session.GetState());
-            Assert.Null(state.Address);
+            Assert.Null(state.Message);
         }
     }
 
@@ -170,7 +170,7 @@ public class TransferTests
             SessionState state = Transfer(session, session.RequestReceive);
 
             Assert.Equal(SessionStatus.Error, session.GetState());
-            Assert.Equal(S(-951332174), state.Address);
+            Assert.Equal(S(-951332174), state.Message);
             string opening = statuses.Find(s => s.StartsWith(S(-951332497)));
             Assert.Contains(S(-951331666) + "9", opening);
             Assert.Contains("ODDPARITY", opening);
@@ -193,7 +193,7 @@ public class TransferTests
             SessionState state = Transfer(session, session.RequestSend);
 
             Assert.Equal(SessionStatus.Error, session.GetState());
-            Assert.Equal(S(-951330985), state.Address);
+            Assert.Equal(S(-951330985), state.Message);
         }
     }
 }

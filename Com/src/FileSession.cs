@@ -114,12 +114,12 @@ internal sealed class FileSession : SerialTransferBase, IDisposable
     /// <summary>
     /// The port number must parse. Defaults are no parity, 8 data bits and 1 stop bit. In manual
     /// mode, baud, parity, data bits and stop bits come from settings, and unrecognized values keep
-    /// the defaults. Otherwise BaudRate takes the monitor's last index, where -1 means nothing was
+    /// the defaults. Otherwise PortNumber takes the monitor's last index, where -1 means nothing was
     /// found and fails.
     /// </summary>
     private void StartSession(SessionState h)
     {
-        if (!int.TryParse(AppSettings.GetInstance().GetValue(StringResolver.DecodeString(-951329241)), out h.PortNumber))
+        if (!int.TryParse(AppSettings.GetInstance().GetValue(StringResolver.DecodeString(-951329241)), out h.BaudRate))
             throw new Exception(StringResolver.DecodeString(-951331266));
         h.Parity = CdrvLibNet.Parity.NOPARITY;
         h.DataBits = CdrvLibNet.Length.BYTE_8;
@@ -128,7 +128,7 @@ internal sealed class FileSession : SerialTransferBase, IDisposable
         var conn_type = AppSettings.GetInstance().GetValue(StringResolver.DecodeString(-951329209));
         if (conn_type == StringResolver.DecodeString(-951331677))
         {
-            if (!int.TryParse(AppSettings.GetInstance().GetValue(StringResolver.DecodeString(-951329196)), out h.BaudRate))
+            if (!int.TryParse(AppSettings.GetInstance().GetValue(StringResolver.DecodeString(-951329196)), out h.PortNumber))
                 throw new Exception(StringResolver.DecodeString(-951330856));
             conn_type = AppSettings.GetInstance().GetValue(StringResolver.DecodeString(-951329228)).Trim();
             if (conn_type == StringResolver.DecodeString(-951331371))
@@ -142,8 +142,8 @@ internal sealed class FileSession : SerialTransferBase, IDisposable
         }
         else
         {
-            h.BaudRate = this.presenceMonitor.GetLastDeviceIndex();
-            if (h.BaudRate < 0)
+            h.PortNumber = this.presenceMonitor.GetLastDeviceIndex();
+            if (h.PortNumber < 0)
                 throw new Exception(StringResolver.DecodeString(-951330959));
         }
 

@@ -538,9 +538,9 @@ internal sealed class MainForm : Form
         {
             UpdateImageInfo(_burner.GetFilePath());
         }
-        else if (state.Address != null)
+        else if (state.Message != null)
         {
-            LogMessage(state.Address);
+            LogMessage(state.Message);
         }
         // Every state change ends the busy display, so a finished, failed or cancelled job all
         // restore the file button.

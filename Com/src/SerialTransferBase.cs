@@ -117,7 +117,7 @@ internal abstract partial class SerialTransferBase : SynchronizedBase, IDisposab
     protected void OpenComPort(SessionState h)
     {
         var message = new StringBuilder(StringResolver.DecodeString(-951332497));
-        message.Append(StringResolver.DecodeString(-951331666)).Append(h.BaudRate).Append(StringResolver.DecodeString(-951332481)).Append(h.PortNumber).Append(StringResolver.DecodeString(-951332481)).
+        message.Append(StringResolver.DecodeString(-951331666)).Append(h.PortNumber).Append(StringResolver.DecodeString(-951332481)).Append(h.BaudRate).Append(StringResolver.DecodeString(-951332481)).
             Append(Enum.GetName(typeof(CdrvLibNet.Parity), h.Parity)).Append(StringResolver.DecodeString(-951332481)).
             Append(Enum.GetName(typeof(CdrvLibNet.Length), h.DataBits)).Append(StringResolver.DecodeString(-951332481)).
             Append(Enum.GetName(typeof(CdrvLibNet.Stopbit), h.StopBits)).Append(')');
@@ -127,14 +127,14 @@ internal abstract partial class SerialTransferBase : SynchronizedBase, IDisposab
         // driver returns. If the driver itself returns ER_OPENCOMPORT, it falls through to the
         // default message.
         this.status = CdrvLibNet.CommStatus.ER_OPENCOMPORT;
-        this.SetStatus(this.driver.OpenComPort(h.BaudRate, this.GetBufferSize(), this.GetBufferSize()));
+        this.SetStatus(this.driver.OpenComPort(h.PortNumber, this.GetBufferSize(), this.GetBufferSize()));
         // Each driver call is followed by a 500 ms pause. Opening therefore takes at least half a
         // second, and a full second on success.
         Thread.Sleep(500);
 
         if (status == CdrvLibNet.CommStatus.ER_NONE)
         {
-            this.SetStatus(this.driver.SetPortCharacteristics(h.PortNumber, h.Parity, h.DataBits, h.StopBits, CdrvLibNet.FlowControl.NO_FLOWCONTROL));
+            this.SetStatus(this.driver.SetPortCharacteristics(h.BaudRate, h.Parity, h.DataBits, h.StopBits, CdrvLibNet.FlowControl.NO_FLOWCONTROL));
             Thread.Sleep(500);
             if (status == CdrvLibNet.CommStatus.ER_NONE)
                 return;
@@ -180,7 +180,7 @@ internal abstract partial class SerialTransferBase : SynchronizedBase, IDisposab
     /// <summary>
     /// Runs the transfer on workerThread under the shared lock. RunTransfer catches its own
     /// transfer errors, so only exceptions escaping its finally or the listeners arrive here. They
-    /// are turned into Error, with the message in h.Address.
+    /// are turned into Error, with the message in h.Message.
     /// </summary>
     protected void BeginTransfer(SessionState h)
     {
@@ -191,7 +191,7 @@ internal abstract partial class SerialTransferBase : SynchronizedBase, IDisposab
             {
                 this.state = SessionStatus.Error;
                 this.lastMessage = ex.Message;
-                h.Address = this.lastMessage;
+                h.Message = this.lastMessage;
                 this.OnTransferUpdated(h);
             }
         });
@@ -278,8 +278,8 @@ internal abstract partial class SerialTransferBase : SynchronizedBase, IDisposab
             else
                 this.state = SessionStatus.Burning;
 
-            // h.Address carries the error text. It is null after success or cancellation.
-            h.Address = this.lastMessage;
+            // h.Message carries the error text. It is null after success or cancellation.
+            h.Message = this.lastMessage;
             // Listeners are not called once Shutdown has started.
             if (!this.disposed)
                 this.OnTransferUpdated(h);
