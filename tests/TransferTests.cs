@@ -16,8 +16,8 @@ public class TransferTests
         {
             string first = device.HostFile("first.bin", 100);
             string file = device.HostFile("fw.bin", 2000);
-            session.StartTransfer(first);
-            session.StartTransfer(file);
+            session.Open(first);
+            session.Open(file);
 
             Assert.Equal("fw.bin", Path.GetFileName(session.GetFilePath()));
             Assert.Single(Directory.GetFiles(Path.GetDirectoryName(session.GetFilePath())));
@@ -25,7 +25,7 @@ public class TransferTests
             Assert.Null(PathInfo.ComputeHash(Path.Combine(device.Root, "missing.bin")));
 
             string copy = Path.Combine(device.Root, "host", "copy.bin");
-            session.StageFile(copy);
+            session.SaveAs(copy);
             Assert.Equal(File.ReadAllBytes(file), File.ReadAllBytes(copy));
             Assert.Equal("copy.bin", Path.GetFileName(session.GetFilePath()));
             Assert.False(session.IsFileReceived());
@@ -41,7 +41,7 @@ public class TransferTests
             string port = device.Port(3);
             UseManualPort(3);
             string file = device.HostFile("fw.bin", 5000);
-            session.StartTransfer(file);
+            session.Open(file);
 
             for (int i = 0; i < 2; i++)
             {
@@ -85,7 +85,7 @@ public class TransferTests
                 session.RequestReceive();
                 Thread.Sleep(1500);
                 Assert.True(session.IsRunning());
-                session.QueueWorker();
+                session.Cancel();
             });
 
             Assert.Equal(SessionStatus.Ready, session.GetState());
@@ -121,7 +121,7 @@ public class TransferTests
             string port = device.Port(4);
             UsePort(S(-951328787), string.Empty, "9600");
             string file = device.HostFile("fw.bin", 1500);
-            session.StartTransfer(file);
+            session.Open(file);
             var changes = new System.Collections.Concurrent.BlockingCollection<bool>();
             session.PresenceChanged = changes.Add;
             session.StartPresenceWatch();
@@ -187,7 +187,7 @@ public class TransferTests
         {
             device.Port(3);
             UseManualPort(3);
-            session.StartTransfer(device.HostFile("fw.bin", 10));
+            session.Open(device.HostFile("fw.bin", 10));
             File.Delete(session.GetFilePath());
 
             SessionState state = Transfer(session, session.RequestSend);

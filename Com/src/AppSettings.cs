@@ -30,7 +30,7 @@ internal sealed class AppSettings : XmlSettingsStore {
         // Dictionary.Add throws on a duplicate, so every id must decode to a distinct key.
         foreach (int keyId in keyIds) {
             string key = StringResolver.DecodeString(keyId);
-            defaults.Add(key, ResolvePath(key));
+            defaults.Add(key, GetDefaultValue(key));
         }
         Values = defaults;
     }
@@ -38,7 +38,7 @@ internal sealed class AppSettings : XmlSettingsStore {
     /// <summary>
     /// A null or unlisted key gives an empty string. Two of the keys default to the desktop folder.
     /// </summary>
-    public override string ResolvePath(string key) {
+    public override string GetDefaultValue(string key) {
         if (key == null) {
             return string.Empty;
         }

@@ -8,7 +8,7 @@ using System.Threading;
 internal sealed class DevicePresenceMonitor : IDisposable
 {
     private object syncRoot = new object();
-    private int lastIndex = -1;
+    private int lastPort = -1;
     private bool connected;
     private bool disposed;
     public Action<bool> PresenceCallback;
@@ -22,7 +22,7 @@ internal sealed class DevicePresenceMonitor : IDisposable
         this.watcher.EventArrived += new EventArrivedEventHandler(OnEventArrived);
     }
 
-    public int GetLastDeviceIndex() => lastIndex;
+    public int GetLastDevicePort() => lastPort;
 
     ~DevicePresenceMonitor() => this.Dispose();
 
@@ -74,10 +74,10 @@ internal sealed class DevicePresenceMonitor : IDisposable
             try
             {
                 var port = FindDevicePort();
-                // Moving between two ports updates lastIndex without a callback.
-                if (lastIndex != port)
+                // Moving between two ports updates lastPort without a callback.
+                if (lastPort != port)
                 {
-                    this.lastIndex = port;
+                    this.lastPort = port;
                     var con = port >= 0;
                     if (this.connected != con)
                     {

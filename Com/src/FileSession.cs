@@ -86,7 +86,7 @@ internal sealed class FileSession : SerialTransferBase, IDisposable
     /// Renames the stored file to path's file name, then copies it out to path, overwriting. The
     /// stored file now counts as not received.
     /// </summary>
-    public void StageFile(string path)
+    public void SaveAs(string path)
     {
         var name = IO.Path.GetFileName(path);
         IO.File.Move(this.GetFilePath(), IO.Path.Combine(storeDirectory, name));
@@ -112,10 +112,10 @@ internal sealed class FileSession : SerialTransferBase, IDisposable
     }
 
     /// <summary>
-    /// The port number must parse. Defaults are no parity, 8 data bits and 1 stop bit. In manual
-    /// mode, baud, parity, data bits and stop bits come from settings, and unrecognized values keep
-    /// the defaults. Otherwise PortNumber takes the monitor's last index, where -1 means nothing was
-    /// found and fails.
+    /// The baud rate must parse. Defaults are no parity, 8 data bits and 1 stop bit. In manual
+    /// mode, port, parity, data bits and stop bits come from settings, and unrecognized values keep
+    /// the defaults. Otherwise PortNumber takes the monitor's last device port, where -1 means
+    /// nothing was found and fails.
     /// </summary>
     private void StartSession(SessionState h)
     {
@@ -142,7 +142,7 @@ internal sealed class FileSession : SerialTransferBase, IDisposable
         }
         else
         {
-            h.PortNumber = this.presenceMonitor.GetLastDeviceIndex();
+            h.PortNumber = this.presenceMonitor.GetLastDevicePort();
             if (h.PortNumber < 0)
                 throw new Exception(StringResolver.DecodeString(-951330959));
         }
@@ -167,7 +167,7 @@ internal sealed class FileSession : SerialTransferBase, IDisposable
     /// <summary>
     /// Ignored while a transfer runs. Stores path as the file to send.
     /// </summary>
-    public void StartTransfer(string path)
+    public void Open(string path)
     {
         if (this.IsRunning())
             return;

@@ -417,7 +417,7 @@ internal sealed class MainForm : Form
         {
             try
             {
-                _burner.StartTransfer(lastFile);
+                _burner.Open(lastFile);
                 LogMessage(StringResolver.DecodeString(-951330078));
                 UpdateImageInfo(_burner.GetFilePath());
             }
@@ -615,7 +615,7 @@ internal sealed class MainForm : Form
             string strInitialDir = AppSettings.GetInstance().GetValue(StringResolver.DecodeString(-951329132));
             if (!Directory.Exists(strInitialDir))
             {
-                strInitialDir = AppSettings.GetInstance().ResolvePath(StringResolver.DecodeString(-951329132));
+                strInitialDir = AppSettings.GetInstance().GetDefaultValue(StringResolver.DecodeString(-951329132));
             }
 
             dlg.InitialDirectory = strInitialDir;
@@ -630,7 +630,7 @@ internal sealed class MainForm : Form
 
                 // The folder is remembered before Open, so it is kept even if opening fails.
                 AppSettings.GetInstance().SetValue(StringResolver.DecodeString(-951329132), Path.GetDirectoryName(strFileName));
-                _burner.StartTransfer(strFileName);
+                _burner.Open(strFileName);
                 UpdateImageInfo(_burner.GetFilePath());
                 // The last file is recorded only after Open and UpdateImageInfo succeed.
                 // InitializeView reopens it at startup if it still exists.
@@ -652,7 +652,7 @@ internal sealed class MainForm : Form
             string imgDir = AppSettings.GetInstance().GetValue(StringResolver.DecodeString(-951329182));
             if (!Directory.Exists(imgDir))
             {
-                imgDir = AppSettings.GetInstance().ResolvePath(StringResolver.DecodeString(-951329182));
+                imgDir = AppSettings.GetInstance().GetDefaultValue(StringResolver.DecodeString(-951329182));
             }
             saveFileDialog.CheckPathExists = true;
             // Offers the current file's name as the default name for the copy.
@@ -671,7 +671,7 @@ internal sealed class MainForm : Form
                 // As in OpenFile, the folder is saved first, and the saved copy becomes the file
                 // reopened on the next start.
                 AppSettings.GetInstance().SetValue(StringResolver.DecodeString(-951329182), Path.GetDirectoryName(strFileName));
-                _burner.StageFile(strFileName);
+                _burner.SaveAs(strFileName);
                 UpdateImageInfo(_burner.GetFilePath());
                 AppSettings.GetInstance().SetValue(StringResolver.DecodeString(-951329168), strFileName);
                 AppSettings.GetInstance().Save();
@@ -775,7 +775,7 @@ internal sealed class MainForm : Form
 
     private void ProgressCanceled(object sender, EventArgs e)
     {
-        _burner.QueueWorker();
+        _burner.Cancel();
     }
 
     private void ProgressStarted(object sender, EventArgs e)

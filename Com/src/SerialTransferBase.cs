@@ -17,7 +17,7 @@ internal abstract partial class SerialTransferBase : SynchronizedBase, IDisposab
     protected int totalBlocks;
     protected int currentProgress;
     private bool cancelRequested;
-    private bool workerQueued;
+    private bool cancelQueued;
     private bool disposed;
     private TempDirectory tempDirectory;
     private SessionStatus state;
@@ -72,26 +72,26 @@ internal abstract partial class SerialTransferBase : SynchronizedBase, IDisposab
     ~SerialTransferBase() => this.Dispose();
 
     /// <summary>
-    /// workerQueued is set first so that QueueWorker refuses new work once disposal has begun.
+    /// cancelQueued is set first so that Cancel does nothing once disposal has begun.
     /// Shutdown runs outside the shared lock, which a running transfer holds: it cancels that
     /// transfer and waits for it to end.
     /// </summary>
     public virtual void Dispose()
     {
-        workerQueued = true;
+        cancelQueued = true;
         Shutdown();
     }
 
     /// <summary>
-    /// At most one worker callback is queued at a time. WorkerCallback clears the flag when it
+    /// At most one cancel callback is queued at a time. CancelCallback clears the flag when it
     /// finishes.
     /// </summary>
-    public void QueueWorker()
+    public void Cancel()
     {
-        if (this.workerQueued)
+        if (this.cancelQueued)
             return;
-        this.workerQueued = true;
-        ThreadPool.QueueUserWorkItem(new WaitCallback(WorkerCallback));
+        this.cancelQueued = true;
+        ThreadPool.QueueUserWorkItem(new WaitCallback(CancelCallback));
     }
     #endregion
 
@@ -551,12 +551,12 @@ internal abstract partial class SerialTransferBase : SynchronizedBase, IDisposab
     #endregion
 
     /// <summary>
-    /// workerQueued is cleared only after CancelAndWait returns, which allows the next QueueWorker.
+    /// cancelQueued is cleared only after CancelAndWait returns, which allows the next Cancel.
     /// It runs outside the shared lock, which the running transfer holds until it ends.
     /// </summary>
-    private void WorkerCallback(object state)
+    private void CancelCallback(object state)
     {
         this.CancelAndWait();
-        this.workerQueued = false;
+        this.cancelQueued = false;
     }
 }

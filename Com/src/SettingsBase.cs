@@ -12,7 +12,7 @@ internal abstract partial class SettingsBase {
     #region Implementation
 
     protected abstract void InitializeDefaults();
-    public abstract string ResolvePath(string key);
+    public abstract string GetDefaultValue(string key);
 
     public string GetValue(string key) {
         return Values[key];

@@ -78,12 +78,12 @@ internal abstract class XmlSettingsStore : SettingsBase {
     /// </summary>
     /// <param name="resetDefaults">true이면 읽기 전에 기본값으로 초기화</param>
     public void Load(bool resetDefaults) {
-        // A reset restores each existing key to its ResolvePath default. No keys are added or
-        // removed.
+        // A reset restores each existing key to its default from GetDefaultValue. No keys are added
+        // or removed.
         if (resetDefaults) {
             List<string> keys = new List<string>(Values.Keys);
             foreach (string key in keys) {
-                Values[key] = ResolvePath(key);
+                Values[key] = GetDefaultValue(key);
             }
         }
 
