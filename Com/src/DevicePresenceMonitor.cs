@@ -17,8 +17,8 @@ internal sealed class DevicePresenceMonitor : IDisposable
 
     public DevicePresenceMonitor()
     {
-        var q = new WqlEventQuery(StringResolver.DecodeString(-951331016));
-        this.watcher = new ManagementEventWatcher(q);
+        var query = new WqlEventQuery(StringResolver.DecodeString(-951331016));
+        this.watcher = new ManagementEventWatcher(query);
         this.watcher.EventArrived += new EventArrivedEventHandler(OnEventArrived);
     }
 

@@ -3,9 +3,9 @@ using System.Runtime.CompilerServices;
 using WCSC.Commdrv;
 using IO = System.IO;
 
-internal delegate void SessionAction(SessionState p0);
-internal delegate void SessionProgressHandler(int p0);
-internal delegate void SessionStatusHandler(string p0);
+internal delegate void SessionAction(SessionState state);
+internal delegate void SessionProgressHandler(int percent);
+internal delegate void SessionStatusHandler(string status);
 
 /// <summary>
 /// Keeps a single file in storeDirectory. fileName names it, and fileReceived tells whether it came
@@ -98,17 +98,17 @@ internal sealed class FileSession : SerialTransferBase, IDisposable
 
     public void RequestReceive()
     {
-        var par = new SessionState();
-        par.TransferDirection = CdrvLibNet.FileXferDir.IN;
-        StartSession(par);
+        var session = new SessionState();
+        session.TransferDirection = CdrvLibNet.FileXferDir.IN;
+        StartSession(session);
     }
 
     public void RequestSend()
     {
-        var par = new SessionState();
-        par.TransferDirection = CdrvLibNet.FileXferDir.OUT;
-        par.Name = GetFilePath();
-        StartSession(par);
+        var session = new SessionState();
+        session.TransferDirection = CdrvLibNet.FileXferDir.OUT;
+        session.Name = GetFilePath();
+        StartSession(session);
     }
 
     /// <summary>
@@ -117,51 +117,51 @@ internal sealed class FileSession : SerialTransferBase, IDisposable
     /// the defaults. Otherwise PortNumber takes the monitor's last device port, where -1 means
     /// nothing was found and fails.
     /// </summary>
-    private void StartSession(SessionState h)
+    private void StartSession(SessionState session)
     {
-        if (!int.TryParse(AppSettings.GetInstance().GetValue(StringResolver.DecodeString(-951329241)), out h.BaudRate))
+        if (!int.TryParse(AppSettings.GetInstance().GetValue(StringResolver.DecodeString(-951329241)), out session.BaudRate))
             throw new Exception(StringResolver.DecodeString(-951331266));
-        h.Parity = CdrvLibNet.Parity.NOPARITY;
-        h.DataBits = CdrvLibNet.Length.BYTE_8;
-        h.StopBits = CdrvLibNet.Stopbit.ONESTOPBIT;
+        session.Parity = CdrvLibNet.Parity.NOPARITY;
+        session.DataBits = CdrvLibNet.Length.BYTE_8;
+        session.StopBits = CdrvLibNet.Stopbit.ONESTOPBIT;
 
         var conn_type = AppSettings.GetInstance().GetValue(StringResolver.DecodeString(-951329209));
         if (conn_type == StringResolver.DecodeString(-951331677))
         {
-            if (!int.TryParse(AppSettings.GetInstance().GetValue(StringResolver.DecodeString(-951329196)), out h.PortNumber))
+            if (!int.TryParse(AppSettings.GetInstance().GetValue(StringResolver.DecodeString(-951329196)), out session.PortNumber))
                 throw new Exception(StringResolver.DecodeString(-951330856));
             conn_type = AppSettings.GetInstance().GetValue(StringResolver.DecodeString(-951329228)).Trim();
             if (conn_type == StringResolver.DecodeString(-951331371))
-                h.Parity = CdrvLibNet.Parity.ODDPARITY;
+                session.Parity = CdrvLibNet.Parity.ODDPARITY;
             else if (conn_type == StringResolver.DecodeString(-951331362))
-                h.Parity = CdrvLibNet.Parity.EVENPARITY;
+                session.Parity = CdrvLibNet.Parity.EVENPARITY;
             if (AppSettings.GetInstance().GetValue(StringResolver.DecodeString(-951329273)).Trim() == StringResolver.DecodeString(-951331431))
-                h.DataBits = CdrvLibNet.Length.BYTE_7;
+                session.DataBits = CdrvLibNet.Length.BYTE_7;
             if (AppSettings.GetInstance().GetValue(StringResolver.DecodeString(-951329256)).Trim() == StringResolver.DecodeString(-951331504))
-                h.StopBits = CdrvLibNet.Stopbit.TWOSTOPBITS;
+                session.StopBits = CdrvLibNet.Stopbit.TWOSTOPBITS;
         }
         else
         {
-            h.PortNumber = this.presenceMonitor.GetLastDevicePort();
-            if (h.PortNumber < 0)
+            session.PortNumber = this.presenceMonitor.GetLastDevicePort();
+            if (session.PortNumber < 0)
                 throw new Exception(StringResolver.DecodeString(-951330959));
         }
 
-        BeginTransfer(h);
+        BeginTransfer(session);
     }
 
-    protected override string ExportFile(string p)
+    protected override string ExportFile(string folder)
     {
         if (!IO.File.Exists(this.GetFilePath()))
             throw new Exception(StringResolver.DecodeString(-951330985));
-        string out_path = IO.Path.Combine(p, IO.Path.GetFileName(this.GetFilePath()));
+        string out_path = IO.Path.Combine(folder, IO.Path.GetFileName(this.GetFilePath()));
         IO.File.Copy(this.GetFilePath(), out_path);
         return out_path;
     }
 
-    protected override void OnFileReceived(string p)
+    protected override void OnFileReceived(string path)
     {
-        this.StoreFile(p, true);
+        this.StoreFile(path, true);
     }
 
     /// <summary>
@@ -192,31 +192,31 @@ internal sealed class FileSession : SerialTransferBase, IDisposable
     /// <summary>
     /// Repeats are suppressed. lastMessage is shared with the error text set in the base class.
     /// </summary>
-    protected override void ReportStatus(string cap)
+    protected override void ReportStatus(string message)
     {
-        if (this.lastMessage != cap)
+        if (this.lastMessage != message)
         {
-            this.lastMessage = cap;
+            this.lastMessage = message;
             if (statusListeners != null)
-                statusListeners(cap);
+                statusListeners(message);
         }
     }
 
-    protected override void OnTransferUpdated(SessionState h)
+    protected override void OnTransferUpdated(SessionState session)
     {
         if (transferListeners != null)
-            transferListeners(h);
+            transferListeners(session);
     }
 
     /// <summary>
     /// Percent is currentProgress * 100 / totalBlocks, for example 37 of 148 gives 25. totalBlocks
     /// must be non-zero.
     /// </summary>
-    protected override void ReportProgress(int p)
+    protected override void ReportProgress(int progress)
     {
-        if (this.currentProgress != p)
+        if (this.currentProgress != progress)
         {
-            this.currentProgress = p;
+            this.currentProgress = progress;
             if (this.progressListeners != null)
                 progressListeners(this.currentProgress * 100 / this.totalBlocks);
         }

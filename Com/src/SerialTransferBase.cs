@@ -26,13 +26,14 @@ internal abstract partial class SerialTransferBase : SynchronizedBase, IDisposab
 
     /// <summary>
     /// The 1024 buffer size is set before anything else because OpenComPort passes it as both the
-    /// input and the output buffer size. The temp directory name is a fixed prefix followed by s.
+    /// input and the output buffer size. The temp directory name is a fixed prefix followed by
+    /// name.
     /// </summary>
-    public SerialTransferBase(string s)
+    public SerialTransferBase(string name)
     {
         SetBufferSize(1024);
         this.driver = new CdrvLibNet();
-        this.tempDirectory = new TempDirectory(StringResolver.DecodeString(-951332511) + s);
+        this.tempDirectory = new TempDirectory(StringResolver.DecodeString(-951332511) + name);
         this.cancelEvent = new ManualResetEvent(false);
     }
 
@@ -40,20 +41,20 @@ internal abstract partial class SerialTransferBase : SynchronizedBase, IDisposab
     /// <summary>
     /// Hooks that FileSession implements. They run on whichever thread runs the transfer.
     /// </summary>
-    abstract protected void ReportProgress(int n);
+    abstract protected void ReportProgress(int progress);
 
-    abstract protected void OnTransferUpdated(SessionState p0);
+    abstract protected void OnTransferUpdated(SessionState session);
 
-    abstract protected void OnFileReceived(string s);
+    abstract protected void OnFileReceived(string path);
 
-    abstract protected void ReportStatus(string s);
+    abstract protected void ReportStatus(string message);
 
-    abstract protected string ExportFile(string s);
+    abstract protected string ExportFile(string folder);
     #endregion
 
     #region member accessors
     protected int GetBufferSize() => this.bufferSize;
-    protected void SetBufferSize(int n) => this.bufferSize = n;
+    protected void SetBufferSize(int size) => this.bufferSize = size;
     #endregion
 
     #region interface members
@@ -114,27 +115,27 @@ internal abstract partial class SerialTransferBase : SynchronizedBase, IDisposab
         this.cancelRequested = false;
     }
 
-    protected void OpenComPort(SessionState h)
+    protected void OpenComPort(SessionState session)
     {
         var message = new StringBuilder(StringResolver.DecodeString(-951332497));
-        message.Append(StringResolver.DecodeString(-951331666)).Append(h.PortNumber).Append(StringResolver.DecodeString(-951332481)).Append(h.BaudRate).Append(StringResolver.DecodeString(-951332481)).
-            Append(Enum.GetName(typeof(CdrvLibNet.Parity), h.Parity)).Append(StringResolver.DecodeString(-951332481)).
-            Append(Enum.GetName(typeof(CdrvLibNet.Length), h.DataBits)).Append(StringResolver.DecodeString(-951332481)).
-            Append(Enum.GetName(typeof(CdrvLibNet.Stopbit), h.StopBits)).Append(')');
+        message.Append(StringResolver.DecodeString(-951331666)).Append(session.PortNumber).Append(StringResolver.DecodeString(-951332481)).Append(session.BaudRate).Append(StringResolver.DecodeString(-951332481)).
+            Append(Enum.GetName(typeof(CdrvLibNet.Parity), session.Parity)).Append(StringResolver.DecodeString(-951332481)).
+            Append(Enum.GetName(typeof(CdrvLibNet.Length), session.DataBits)).Append(StringResolver.DecodeString(-951332481)).
+            Append(Enum.GetName(typeof(CdrvLibNet.Stopbit), session.StopBits)).Append(')');
         ReportStatus(message.ToString());
 
         // status is set directly, bypassing SetStatus, so the switch below sees exactly what the
         // driver returns. If the driver itself returns ER_OPENCOMPORT, it falls through to the
         // default message.
         this.status = CdrvLibNet.CommStatus.ER_OPENCOMPORT;
-        this.SetStatus(this.driver.OpenComPort(h.PortNumber, this.GetBufferSize(), this.GetBufferSize()));
+        this.SetStatus(this.driver.OpenComPort(session.PortNumber, this.GetBufferSize(), this.GetBufferSize()));
         // Each driver call is followed by a 500 ms pause. Opening therefore takes at least half a
         // second, and a full second on success.
         Thread.Sleep(500);
 
         if (status == CdrvLibNet.CommStatus.ER_NONE)
         {
-            this.SetStatus(this.driver.SetPortCharacteristics(h.BaudRate, h.Parity, h.DataBits, h.StopBits, CdrvLibNet.FlowControl.NO_FLOWCONTROL));
+            this.SetStatus(this.driver.SetPortCharacteristics(session.BaudRate, session.Parity, session.DataBits, session.StopBits, CdrvLibNet.FlowControl.NO_FLOWCONTROL));
             Thread.Sleep(500);
             if (status == CdrvLibNet.CommStatus.ER_NONE)
                 return;
@@ -180,26 +181,26 @@ internal abstract partial class SerialTransferBase : SynchronizedBase, IDisposab
     /// <summary>
     /// Runs the transfer on workerThread under the shared lock. RunTransfer catches its own
     /// transfer errors, so only exceptions escaping its finally or the listeners arrive here. They
-    /// are turned into Error, with the message in h.Message.
+    /// are turned into Error, with the message in session.Message.
     /// </summary>
-    protected void BeginTransfer(SessionState h)
+    protected void BeginTransfer(SessionState session)
     {
         this.workerThread = new Thread(() =>
         {
-            var ex = this.InvokeSynchronized(() => { this.RunTransfer(h); });
+            var ex = this.InvokeSynchronized(() => { this.RunTransfer(session); });
             if (ex != null)
             {
                 this.state = SessionStatus.Error;
                 this.lastMessage = ex.Message;
-                h.Message = this.lastMessage;
-                this.OnTransferUpdated(h);
+                session.Message = this.lastMessage;
+                this.OnTransferUpdated(session);
             }
         });
         this.workerThread.IsBackground = true;
         this.workerThread.Start();
     }
 
-    private void RunTransfer(SessionState h)
+    private void RunTransfer(SessionState session)
     {
         Exception ex = null;
         bool needCancel = false;
@@ -211,11 +212,11 @@ internal abstract partial class SerialTransferBase : SynchronizedBase, IDisposab
             // into the temp directory and out_dir then holds that copy's full path, which is
             // handed to the driver as the transfer info.
             out_dir = this.tempDirectory.CreateSubFolder();
-            if (h.TransferDirection == CdrvLibNet.FileXferDir.IN)
+            if (session.TransferDirection == CdrvLibNet.FileXferDir.IN)
                 out_dir += StringResolver.DecodeString(-951332246);
             else
             {
-                var in_path = h.Name;
+                var in_path = session.Name;
                 if (!System.IO.File.Exists(in_path))
                     throw new Exception(StringResolver.DecodeString(-951330985));
 
@@ -226,23 +227,23 @@ internal abstract partial class SerialTransferBase : SynchronizedBase, IDisposab
                 out_dir = out_path;
             }
 
-            this.OpenComPort(h);
+            this.OpenComPort(session);
 
             // Set only once the port is open, since OpenComPort closes the port itself on failure.
             // It is cleared after the normal CancelTransfer so later errors do not cancel a second
             // time.
             needCancel = true;
             ReportStatus(StringResolver.DecodeString(-951332238));
-            Logger.Write(StringResolver.DecodeString(-951332278) + h.ToString());
+            Logger.Write(StringResolver.DecodeString(-951332278) + session.ToString());
 
-            if (h.TransferDirection == CdrvLibNet.FileXferDir.IN)
+            if (session.TransferDirection == CdrvLibNet.FileXferDir.IN)
                 this.ReceiveFile(CdrvLibNet.FileXferProt.X_1KCRC, out_dir, ref out_path);
             else
                 this.SendFile(CdrvLibNet.FileXferProt.X_1KCRC, out_dir);
-            this.CancelTransfer(h.TransferDirection, CdrvLibNet.FileXferProt.X_1KCRC, out_dir);
+            this.CancelTransfer(session.TransferDirection, CdrvLibNet.FileXferProt.X_1KCRC, out_dir);
             needCancel = false;
 
-            if (h.TransferDirection == CdrvLibNet.FileXferDir.IN)
+            if (session.TransferDirection == CdrvLibNet.FileXferDir.IN)
             {
                 // out_path is filled only by names the driver reports during the receive.
                 if (out_path == null)
@@ -253,7 +254,7 @@ internal abstract partial class SerialTransferBase : SynchronizedBase, IDisposab
         catch (Exception e)
         {
             if (needCancel)
-                this.CancelTransfer(h.TransferDirection, CdrvLibNet.FileXferProt.X_1KCRC, out_dir);
+                this.CancelTransfer(session.TransferDirection, CdrvLibNet.FileXferProt.X_1KCRC, out_dir);
             out_path = null;
             ex = e;
         }
@@ -273,16 +274,16 @@ internal abstract partial class SerialTransferBase : SynchronizedBase, IDisposab
                 this.state = SessionStatus.Error;
                 this.lastMessage = ex.Message;
             }
-            else if (h.TransferDirection == CdrvLibNet.FileXferDir.IN)
+            else if (session.TransferDirection == CdrvLibNet.FileXferDir.IN)
                 this.state = SessionStatus.Processing;
             else
                 this.state = SessionStatus.Burning;
 
-            // h.Message carries the error text. It is null after success or cancellation.
-            h.Message = this.lastMessage;
+            // session.Message carries the error text. It is null after success or cancellation.
+            session.Message = this.lastMessage;
             // Listeners are not called once Shutdown has started.
             if (!this.disposed)
-                this.OnTransferUpdated(h);
+                this.OnTransferUpdated(session);
 
             Logger.Write(StringResolver.DecodeString(-951332338) + Enum.GetName(typeof(CdrvLibNet.CommStatus), this.status) + StringResolver.DecodeString(-951331869));
         }
@@ -295,7 +296,7 @@ internal abstract partial class SerialTransferBase : SynchronizedBase, IDisposab
     /// </summary>
     private void SendFile(CdrvLibNet.FileXferProt prot, string info)
     {
-        CdrvLibNet.FileXferInfo fi_out = new CdrvLibNet.FileXferInfo();
+        CdrvLibNet.FileXferInfo fi_prev = new CdrvLibNet.FileXferInfo();
         var report = StringResolver.DecodeString(-951331891);
 
         while (!cancelRequested)
@@ -305,7 +306,7 @@ internal abstract partial class SerialTransferBase : SynchronizedBase, IDisposab
                 CdrvLibNet.FileXferDir.OUT,
                 prot,
                 info,
-                out fi_out));
+                out fi_prev));
 
             if (status == CdrvLibNet.CommStatus.ER_NONE)
                 break;
@@ -330,8 +331,8 @@ internal abstract partial class SerialTransferBase : SynchronizedBase, IDisposab
 
         report = StringResolver.DecodeString(-951331911);
         // The READY result is the baseline for the first TRANSFER comparison.
-        var fi_in = fi_out;
-        int wf = 0;
+        var fi_cur = fi_prev;
+        int stallCount = 0;
         while (!cancelRequested)
         {
             this.SetStatus(this.driver.FileXfer(
@@ -339,7 +340,7 @@ internal abstract partial class SerialTransferBase : SynchronizedBase, IDisposab
                 CdrvLibNet.FileXferDir.OUT,
                 prot,
                 info,
-                out fi_in));
+                out fi_cur));
 
             switch (this.status)
             {
@@ -356,27 +357,27 @@ internal abstract partial class SerialTransferBase : SynchronizedBase, IDisposab
                 case CdrvLibNet.CommStatus.ER_OPENCOMPORT:
                 case CdrvLibNet.CommStatus.ER_WAITCONNECT:
                     {
-                        if (fi_out.NumberOfBytes == fi_in.NumberOfBytes && fi_out.NumberOfBytes == 0)
+                        if (fi_prev.NumberOfBytes == fi_cur.NumberOfBytes && fi_prev.NumberOfBytes == 0)
                         {
                             this.ReportStatus(StringResolver.DecodeString(-951332017));
                         }
-                        else if (fi_out.NumberOfBytes == fi_in.NumberOfBytes && fi_out.NumberOfBytes > 0)
+                        else if (fi_prev.NumberOfBytes == fi_cur.NumberOfBytes && fi_prev.NumberOfBytes > 0)
                         {
                             this.ReportStatus(StringResolver.DecodeString(-951332049));
-                            wf += 1;
+                            stallCount += 1;
                         }
-                        else if (fi_out.NumberOfBytes > fi_in.NumberOfBytes)
+                        else if (fi_prev.NumberOfBytes > fi_cur.NumberOfBytes)
                         {
                             this.ReportStatus(StringResolver.DecodeString(-951332034));
-                            wf += 2;
+                            stallCount += 2;
                         }
-                        else if (fi_out.NumberOfBytes < fi_in.NumberOfBytes)
+                        else if (fi_prev.NumberOfBytes < fi_cur.NumberOfBytes)
                         {
                             this.ReportStatus(StringResolver.DecodeString(-951332072));
-                            wf = 0;
+                            stallCount = 0;
                         }
 
-                        if (wf > 100)
+                        if (stallCount > 100)
                             throw new Exception(StringResolver.DecodeString(-951333653));
                     }
                     break;
@@ -386,7 +387,7 @@ internal abstract partial class SerialTransferBase : SynchronizedBase, IDisposab
                     }
             }
             // This poll's result becomes the baseline for the next one.
-            fi_out = fi_in;
+            fi_prev = fi_cur;
             Thread.Sleep(0);
         }
 

@@ -10,9 +10,9 @@ internal abstract class SynchronizedBase
 
     protected SynchronizedBase() { }
 
-    protected void RunSynchronized(Action x)
+    protected void RunSynchronized(Action action)
     {
-        Exception ex = this.InvokeSynchronized(x);
+        Exception ex = this.InvokeSynchronized(action);
         if (ex != null)
             throw ex;
     }
@@ -21,12 +21,12 @@ internal abstract class SynchronizedBase
     /// Runs the action under the lock and returns its exception instead of throwing. Returns null
     /// on success.
     /// </summary>
-    protected Exception InvokeSynchronized(Action a)
+    protected Exception InvokeSynchronized(Action action)
     {
         Monitor.Enter(syncRoot);
         try
         {
-            a();
+            action();
             return null;
         }
         catch (Exception e)
