@@ -40,9 +40,8 @@ internal sealed class DevicePresenceMonitor : IDisposable
                 watcher = null;
             }
         }
-        catch (Exception e)
+        catch
         {
-            var dummy = e.Message;
         }
     }
 
@@ -87,9 +86,8 @@ internal sealed class DevicePresenceMonitor : IDisposable
                     }
                 }
             }
-            catch (Exception ex)
+            catch
             {
-                var dummy = ex.Message;
             }
         }
     }
@@ -114,9 +112,8 @@ internal sealed class DevicePresenceMonitor : IDisposable
                     sDesc = queryObj[StringResolver.DecodeString(-951332762)] as string;
                     return int.Parse(sDesc.Replace(StringResolver.DecodeString(-951331666), string.Empty));
                 }
-                catch (Exception ex)
+                catch
                 {
-                    var dummy = ex.Message;
                 }
                 finally
                 {
@@ -126,7 +123,7 @@ internal sealed class DevicePresenceMonitor : IDisposable
         }
         finally
         {
-            ((IDisposable)searcher).Dispose();
+            searcher.Dispose();
         }
 
         return -1;

@@ -10,11 +10,7 @@ internal sealed class GlyphPainter {
     /// </summary>
     public static void DrawCentered(Graphics graphics, int size, bool highlighted)
     {
-        var x = size / 2;
-        var y = x;
-        x -= 5;
-        y -= 9;
-        DrawSelectedGlyph(graphics, x, y, highlighted);
+        DrawSelectedGlyph(graphics, size / 2 - 5, size / 2 - 9, highlighted);
     }
 
     /// <summary>
@@ -67,10 +63,8 @@ internal sealed class GlyphPainter {
             graphics.FillRectangle(solidBrush, x + 2, y + 17, 6, 1);
             if (highlighted)
             {
-                // 255-71, 99-71, 71-71 gives (184, 28, 0), the same colour the disabled style uses
-                // when not highlighted.
-                var num = 71;
-                solidBrush.Color = Color.FromArgb(255 - num, 99 - num, 71 - num);
+                // (184, 28, 0) is the same colour the disabled style uses when not highlighted.
+                solidBrush.Color = Color.FromArgb(184, 28, 0);
                 // This lower panel must be filled before the dots, or it would paint over them.
                 graphics.FillRectangle(solidBrush, x + 2, y + 10, 6, 7);
                 solidBrush.Color = Color.Black;
@@ -79,8 +73,7 @@ internal sealed class GlyphPainter {
             // DimGray brush.
             if (highlighted)
             {
-                var num2 = 255;
-                solidBrush.Color = Color.FromArgb(num2, num2, num2);
+                solidBrush.Color = Color.White;
             }
             graphics.FillRectangle(solidBrush, x + 3, y + 11, 1, 1);
             graphics.FillRectangle(solidBrush, x + 6, y + 11, 1, 1);
@@ -114,8 +107,7 @@ internal sealed class GlyphPainter {
         }
         else
         {
-            var num = 71;
-            color = Color.FromArgb(255 - num, 99 - num, 71 - num);
+            color = Color.FromArgb(184, 28, 0);
         }
 
         SolidBrush solidBrush = new SolidBrush(color);

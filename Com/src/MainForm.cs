@@ -227,9 +227,7 @@ internal sealed class MainForm : Form
         this.mnMainMenu.SeparatorColor(System.Drawing.Color.White);
         this.mnMainMenu.ImageBackColor(System.Drawing.Color.White);
         this.mnMainMenu.GripColor(System.Drawing.Color.White);
-        System.Windows.Forms.ToolStripItemCollection collection = this.mnMainMenu.Items;
-        System.Windows.Forms.ToolStripItem[] items1 = new ToolStripItem[] { this.tsmiFile, this.tsmiSettings };
-        collection.AddRange(items1);
+        this.mnMainMenu.Items.AddRange(new ToolStripItem[] { this.tsmiFile, this.tsmiSettings });
         this.mnMainMenu.Location = new System.Drawing.Point(0, 0);
         this.mnMainMenu.CheckedBackColor(System.Drawing.Color.DarkGray);
         this.mnMainMenu.CheckedBorderColor(System.Drawing.Color.DarkGray);
@@ -683,7 +681,7 @@ internal sealed class MainForm : Form
         }
         finally
         {
-            ((IDisposable)saveFileDialog).Dispose();
+            saveFileDialog.Dispose();
         }
     }
 
@@ -708,7 +706,7 @@ internal sealed class MainForm : Form
 
         infoBuilder.Append(StringResolver.DecodeString(-951330016)).Append(_fileName).Append('\'');
 
-        float fltMessageWidth = ControlHelper.SetFittedText(lbl当前固件, infoBuilder.ToString(), (float)(lbl当前固件.Width - 1), true);
+        float fltMessageWidth = ControlHelper.SetFittedText(lbl当前固件, infoBuilder.ToString(), lbl当前固件.Width - 1, true);
 
         // With unsaved changes, the file button turns into a save action placed just after the
         // fitted label text.
@@ -752,7 +750,7 @@ internal sealed class MainForm : Form
         }
         finally
         {
-            ((IDisposable)portSettings).Dispose();
+            portSettings.Dispose();
         }
     }
 
@@ -902,7 +900,7 @@ internal sealed class MainForm : Form
                 format.Alignment = StringAlignment.Center;
                 // The text is centered on the logo, then moved 12 px right and 2 px up. For 192x41
                 // the point is (96+12, 20-2) = (108, 18).
-                PointF pf = new PointF((float)(pbLogo.Width / 2), (float)(pbLogo.Height / 2));
+                PointF pf = new PointF(pbLogo.Width / 2, pbLogo.Height / 2);
                 pf.X = pf.X + 12;
                 pf.Y = pf.Y - 2;
                 e.Graphics.DrawString(_deviceConnected ? StringResolver.DecodeString(-951331629) : StringResolver.DecodeString(-951331586), font, brush, pf, format);
