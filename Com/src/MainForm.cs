@@ -34,7 +34,7 @@ internal sealed class MainForm : Form
     private ToolStripMenuItem tsmiPortSettings;
     private ToolStripMenuItem tsmiSaveAs;
 
-    private PictureBox pbLogoHover;
+    private PictureBox pbLogBackground;
     private PictureBox pbModeLogo;
     private PictureBox pbLogo;
 
@@ -49,7 +49,7 @@ internal sealed class MainForm : Form
     /// True means there are no unsaved changes. UpdateImageInfo sets it to false when the session
     /// reports changes, and that makes Check ask the user before continuing.
     /// </summary>
-    private bool _hasBrowsed = true;
+    private bool _isSaved = true;
 
     #endregion
 
@@ -112,7 +112,7 @@ internal sealed class MainForm : Form
         this.tsmiPortSettings = new ToolStripMenuItem();
         this.pbLogo = new System.Windows.Forms.PictureBox();
         this.pbModeLogo = new System.Windows.Forms.PictureBox();
-        this.pbLogoHover = new System.Windows.Forms.PictureBox();
+        this.pbLogBackground = new System.Windows.Forms.PictureBox();
         this.pbBurn = new System.Windows.Forms.PictureBox();
         this.pbDownload = new System.Windows.Forms.PictureBox();
 
@@ -120,7 +120,7 @@ internal sealed class MainForm : Form
         this.mnMainMenu.SuspendLayout();
         ((System.ComponentModel.ISupportInitialize)(this.pbLogo)).BeginInit();
         ((System.ComponentModel.ISupportInitialize)(this.pbModeLogo)).BeginInit();
-        ((System.ComponentModel.ISupportInitialize)(this.pbLogoHover)).BeginInit();
+        ((System.ComponentModel.ISupportInitialize)(this.pbLogBackground)).BeginInit();
         ((System.ComponentModel.ISupportInitialize)(this.pbBurn)).BeginInit();
         ((System.ComponentModel.ISupportInitialize)(this.pbDownload)).BeginInit();
         this.SuspendLayout();
@@ -271,7 +271,7 @@ internal sealed class MainForm : Form
         this.tsmiSaveAs.Text = StringResolver.DecodeString(-951330737);
         this.tsmiSaveAs.MouseLeave += new System.EventHandler(this.tsmiSaveAs_MouseLeave);
         this.tsmiSaveAs.MouseEnter += new System.EventHandler(this.tsmiSaveAs_MouseEnter);
-        this.tsmiSaveAs.Click += new System.EventHandler(this.PackImg);
+        this.tsmiSaveAs.Click += new System.EventHandler(this.SaveFileAs);
         //
         // tsmiSettings
         //
@@ -311,16 +311,16 @@ internal sealed class MainForm : Form
         this.pbModeLogo.TabIndex = 45;
         this.pbModeLogo.TabStop = false;
         //
-        // pbLogoHover
+        // pbLogBackground
         //
-        this.pbLogoHover.BackgroundImage = ImageResources.LogBackground();
-        this.pbLogoHover.Enabled = false;
-        this.pbLogoHover.Location = new System.Drawing.Point(12, 77);
-        this.pbLogoHover.Name = StringResolver.DecodeString(-951330350);
-        this.pbLogoHover.Size = new System.Drawing.Size(395, 141);
-        this.pbLogoHover.TabIndex = 44;
-        this.pbLogoHover.TabStop = false;
-        this.pbLogoHover.Visible = false;
+        this.pbLogBackground.BackgroundImage = ImageResources.LogBackground();
+        this.pbLogBackground.Enabled = false;
+        this.pbLogBackground.Location = new System.Drawing.Point(12, 77);
+        this.pbLogBackground.Name = StringResolver.DecodeString(-951330350);
+        this.pbLogBackground.Size = new System.Drawing.Size(395, 141);
+        this.pbLogBackground.TabIndex = 44;
+        this.pbLogBackground.TabStop = false;
+        this.pbLogBackground.Visible = false;
         //
         // pbBurn
         //
@@ -332,7 +332,7 @@ internal sealed class MainForm : Form
         this.pbBurn.TabIndex = 38;
         this.pbBurn.TabStop = false;
         this.pbBurn.MouseLeave += new System.EventHandler(this.pbBurn_MouseLeave);
-        this.pbBurn.Click += new System.EventHandler(this.ProgressStarted);
+        this.pbBurn.Click += new System.EventHandler(this.BurnStarted);
         this.pbBurn.MouseEnter += new System.EventHandler(this.pbBurn_MouseEnter);
         //
         // pbDownload
@@ -357,7 +357,7 @@ internal sealed class MainForm : Form
         this.Controls.Add(this.pbLogo);
         this.Controls.Add(this.pbModeLogo);
         this.Controls.Add(this.lstLog);
-        this.Controls.Add(this.pbLogoHover);
+        this.Controls.Add(this.pbLogBackground);
         this.Controls.Add(this.plSmallDelimmiter);
         this.Controls.Add(this.pbBurn);
         this.Controls.Add(this.pbDownload);
@@ -375,7 +375,7 @@ internal sealed class MainForm : Form
         this.mnMainMenu.PerformLayout();
         ((System.ComponentModel.ISupportInitialize)(this.pbLogo)).EndInit();
         ((System.ComponentModel.ISupportInitialize)(this.pbModeLogo)).EndInit();
-        ((System.ComponentModel.ISupportInitialize)(this.pbLogoHover)).EndInit();
+        ((System.ComponentModel.ISupportInitialize)(this.pbLogBackground)).EndInit();
         ((System.ComponentModel.ISupportInitialize)(this.pbBurn)).EndInit();
         ((System.ComponentModel.ISupportInitialize)(this.pbDownload)).EndInit();
         this.ResumeLayout(false);
@@ -387,23 +387,23 @@ internal sealed class MainForm : Form
     private void InitializeView()
     {
         Logger.Write(StringResolver.DecodeString(-951330451));
-        // Centers the log list inside the hover background with equal margins. With the designer
+        // Centers the log list inside the log background with equal margins. With the designer
         // sizes, margin = 141 - 132 = 9, so Top = 77 + 4 = 81, Left = 12 + 4 = 16 and Width = 395
         // - 9 = 386. Integer division drops the odd pixel to the right and bottom.
-        int margin = pbLogoHover.Height - lstLog.Height;
-        lstLog.Top = pbLogoHover.Top + margin / 2;
-        lstLog.Width = pbLogoHover.Width - margin;
-        lstLog.Left = pbLogoHover.Left + margin / 2;
+        int margin = pbLogBackground.Height - lstLog.Height;
+        lstLog.Top = pbLogBackground.Top + margin / 2;
+        lstLog.Width = pbLogBackground.Width - margin;
+        lstLog.Left = pbLogBackground.Left + margin / 2;
 
-        float single;
+        float buttonLeft;
         using (Graphics graphics = CreateGraphics())
         {
             // The file button is placed 10 px after the measured width of the label's initial
             // text.
-            single = graphics.MeasureString(lbl当前固件.Text, lbl当前固件.Font).Width;
+            buttonLeft = graphics.MeasureString(lbl当前固件.Text, lbl当前固件.Font).Width;
         }
-        single += lbl当前固件.Left + 10;
-        btnFileAction.Left = (int)single;
+        buttonLeft += lbl当前固件.Left + 10;
+        btnFileAction.Left = (int)buttonLeft;
         btnFileAction.Visible = true;
         Logger.Write(StringResolver.DecodeString(-951330481));
         Logger.Write(StringResolver.DecodeString(-951330507));
@@ -436,8 +436,8 @@ internal sealed class MainForm : Form
     {
         Logger.Write(StringResolver.DecodeString(-951330190));
         lstLog.Visible = true;
-        pbLogoHover.Visible = true;
-        SetSysMenuEnable(true);
+        pbLogBackground.Visible = true;
+        SetControlsEnabled(true);
         prgProgress.Visible = false;
         prgProgress.Style = ProgressBarStyle.Blocks;
         Logger.Write(StringResolver.DecodeString(-951330223));
@@ -474,7 +474,7 @@ internal sealed class MainForm : Form
         prgProgress.Visible = false;
         prgProgress.Style = ProgressBarStyle.Blocks;
         // The file button comes back only while there are unsaved changes or no file is loaded.
-        if (!_hasBrowsed || string.IsNullOrEmpty(_fileName))
+        if (!_isSaved || string.IsNullOrEmpty(_fileName))
         {
             btnFileAction.Visible = true;
         }
@@ -585,13 +585,13 @@ internal sealed class MainForm : Form
     /// </summary>
     private bool Check()
     {
-        if (!_hasBrowsed)
+        if (!_isSaved)
         {
             DialogResult result = MessageBox.Show(StringResolver.DecodeString(-951329848), StringResolver.DecodeString(-951329858), MessageBoxButtons.YesNoCancel, MessageBoxIcon.Warning);
             if (result == DialogResult.Cancel) { return false; }
             if (result == DialogResult.Yes)
             {
-                PackImg(null, null);
+                SaveFileAs(null, null);
             }
         }
 
@@ -642,7 +642,7 @@ internal sealed class MainForm : Form
         }
     }
 
-    private void PackImg(object sender, EventArgs e)
+    private void SaveFileAs(object sender, EventArgs e)
     {
         SaveFileDialog saveFileDialog = new SaveFileDialog();
         try
@@ -712,17 +712,17 @@ internal sealed class MainForm : Form
         // fitted label text.
         if (_burner.IsFileReceived())
         {
-            float fltWatchLeft = lbl当前固件.Left + fltMessageWidth + 5f;
-            btnFileAction.Left = (int)fltWatchLeft;
+            float fltButtonLeft = lbl当前固件.Left + fltMessageWidth + 5f;
+            btnFileAction.Left = (int)fltButtonLeft;
             btnFileAction.Text = StringResolver.DecodeString(-951330003);
             btnFileAction.BackColor = Color.CornflowerBlue;
             btnFileAction.Visible = true;
-            _hasBrowsed = false;
+            _isSaved = false;
         }
         else
         {
             btnFileAction.Visible = false;
-            _hasBrowsed = true;
+            _isSaved = true;
         }
 
         LogMessage(StringResolver.DecodeString(-951329989));
@@ -768,7 +768,7 @@ internal sealed class MainForm : Form
             OpenFile(null, null);
             return;
         }
-        PackImg(null, null);
+        SaveFileAs(null, null);
     }
 
     private void ProgressCanceled(object sender, EventArgs e)
@@ -776,7 +776,7 @@ internal sealed class MainForm : Form
         _burner.Cancel();
     }
 
-    private void ProgressStarted(object sender, EventArgs e)
+    private void BurnStarted(object sender, EventArgs e)
     {
         if (_burner.IsRunning()) { return; }
         if (Check() == false) { return; }
@@ -878,7 +878,7 @@ internal sealed class MainForm : Form
         tsmiPortSettings.ForeColor = Color.Black;
     }
 
-    private void SetSysMenuEnable(bool p_isEnable)
+    private void SetControlsEnabled(bool p_isEnable)
     {
         // Sets every top-level control, including those the designer created disabled, to the same
         // enabled state.
