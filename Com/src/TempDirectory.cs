@@ -9,9 +9,9 @@ internal sealed partial class TempDirectory : IDisposable {
     /// <summary>
     /// Static, so the index is shared by every TempDirectory instance.
     /// </summary>
-    private static uint fileIndex; // 생성될 폴더 인덱스 
+    private static uint folderIndex; // 생성될 폴더 인덱스 
     private readonly string folderName;
-    private List<string> fileList = new List<string>();
+    private List<string> folderList = new List<string>();
 
     /// <summary>
     /// 폴더명이 입력되지 않은 경우 임시 폴더 생성
@@ -47,17 +47,17 @@ internal sealed partial class TempDirectory : IDisposable {
     /// 새 하위 폴더 생성
     /// </summary>
     public string CreateSubFolder() {
-        string path = Path.Combine(folderName, (++fileIndex).ToString());
+        string path = Path.Combine(folderName, (++folderIndex).ToString());
         CreateDirectory(path);
-        fileList.Add(path);
+        folderList.Add(path);
         return path;
     }
 
     private void DeleteAll() {
-        foreach (string path in fileList) {
+        foreach (string path in folderList) {
             DeleteFolder(path);
         }
-        fileList.Clear();
+        folderList.Clear();
     }
 
     #region Destructor
@@ -71,7 +71,7 @@ internal sealed partial class TempDirectory : IDisposable {
 
     #region Disposing
     /// <summary>
-    /// Tracked files are removed first, then the folder itself.
+    /// Tracked subfolders are removed first, then the folder itself.
     /// </summary>
     public void Dispose() {
         this.DeleteAll();
